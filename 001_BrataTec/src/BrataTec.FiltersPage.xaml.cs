@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BrataTec
+{
+    public partial class FiltersPage:ContentPage
+    {
+        public FiltersPage()
+        {
+            // Builds the page from XAML: an empty white ScrollView titled Filters.
+            InitializeComponent();
+        }
+    }
+}

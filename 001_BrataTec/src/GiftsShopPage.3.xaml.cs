@@ -1,0 +1,10 @@
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BrataTec {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class GiftsShopPage : ContentPage {
+      
+    }
+}

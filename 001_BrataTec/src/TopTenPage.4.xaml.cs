@@ -1,0 +1,91 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using FFImageLoading.Cache;
+using BrataTec.Helpers;
+using BrataTec.Models;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using static BrataTec.Models.UserObject;
+
+
+namespace BrataTec
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    [XamlFilePath("Pages/TopTenPage.xaml")]
+    public partial class TopTenPage : ContentPage
+    {
+        /// <summary>
+        /// The button is disabled until the page push finishes, so repeated taps cannot push the
+        /// page twice.
+        /// </summary>
+        private async void ChatterUp_Clicked(object sender, EventArgs e)
+        {
+            ((VisualElement)(sender as AnimatedButton)).IsEnabled = false;
+            await Task.Run(async () =>
+            {
+                // Short pause before navigating, presumably so the button's animation can play
+                // first.
+                await Task.Delay(50);
+                // Navigation and enabling the button must run on the UI thread, so the work is
+                // posted back from the pool thread.
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await Navigation.PushAsync(new BoostYourProfilePage());
+                    ((VisualElement)(sender as AnimatedButton)).IsEnabled = true;
+                });
+            });
+        }
+
+        private async void ChatLogic(AnimatedImage chatButton, string userID)
+        {
+            // First throws if no item in Items has this ID, so the user must be one of the listed
+            // items.
+            UserObject obj = (from user in Items
+                              where user.GetID == userID
+                              select user).First<UserObject>();
+            // Both checks use a strict comparison, so a balance of exactly 10000 counts as too
+            // little here and the prompt is skipped.
+            if (CurrentUser.User.GetCredits > 10000)
+            {
+                await Task.Run(async () =>
+                {
+                    Device.BeginInvokeOnMainThread(async delegate
+                    {
+                        if (await Application.Current.MainPage.DisplayAlert("", "Open the chat with this person for 10000 credits?", "Yes", "No"))
+                        {
+                            // The balance is read again after the user answers, because it may
+                            // have changed while the prompt was open; at exactly 10000 the user
+                            // goes to the shop instead.
+                            if (CurrentUser.User.GetCredits <= 10000)
+                            {
+                                await Application.Current.MainPage.DisplayAlert("Sorry", "You need to have 10000 Credits", "OK");
+                                await Application.Current.MainPage.Navigation.PushAsync(new ShopPage("10.000", 10000));
+                                ((VisualElement)chatButton).IsEnabled = true;
+                            }
+                            else
+                            {
+                                RoutineManager.Instance.BuyChat(userID);
+                                UserObject obj1 = obj;
+                                Models.Chat.StartMeChatWith(obj1, () =>
+                                {
+                                    ((VisualElement)chatButton).IsEnabled = true;
+                                });
+                            }
+                            ((VisualElement)chatButton).IsEnabled = true;
+                        }
+                        ((VisualElement)chatButton).IsEnabled = true;
+                    });
+                });
+            }
+            else
+            {
+                await Task.Run(() => Device.BeginInvokeOnMainThread(() =>
+                {
+                    ((VisualElement)chatButton).IsEnabled = true;
+                }));
+            }
+        }
+    }
+
+}

@@ -1,0 +1,170 @@
+using System;
+
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using Xamarin.Forms;
+using AL = Android.App.Application;
+using Xamarin.Forms.Platform.Android;
+using System.Threading.Tasks;
+
+using Xamarin.Facebook;
+using Xamarin.Facebook.Login.Widget;
+using Xamarin.Facebook.Login;
+
+namespace BrataTec.Droid
+{
+    public class FacebookLoginButtonRenderer : ViewRenderer
+    {
+        Context ctx;
+        public LoginButton fbLoginbBtnCtrl;
+        bool disposed = false;
+
+        public FacebookLoginButtonRenderer(Context ctx) : base(ctx)
+        {
+            this.ctx = ctx;
+        }
+
+        /// <summary>
+        /// The native button is built only once, when no control exists yet; later element changes
+        /// reuse it.
+        /// </summary>
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.View> e)
+        {
+            if (Control == null)
+            {
+                // The element is expected to be a FacebookLoginButton; any other type leaves this
+                // null and the next assignment throws.
+                var fbLoginBtnView = e.NewElement as FacebookLoginButton;
+
+                fbLoginbBtnCtrl = new LoginButton(ctx) { LoginBehavior = LoginBehavior.NativeWithFallback };
+
+                // The shared LogOut action lets Forms code end the session through the SDK's login
+                // manager.
+                fbLoginBtnView.LogOut = new Action(() =>
+                {
+                    LoginManager.Instance.LogOut();
+                });
+
+
+                // After yielding off the current call, a logout is queued on the main thread, so
+                // every time the renderer is created any existing session is ended.
+                Task.Run(async () =>
+                {
+                    await Task.Yield();
+
+                    Device.BeginInvokeOnMainThread(() => fbLoginBtnView.LogOut?.Invoke());
+                });
+
+
+
+
+
+                fbLoginbBtnCtrl.SetReadPermissions(fbLoginBtnView.Permissions);
+                //  Event handling
+                fbLoginbBtnCtrl.RegisterCallback(MainActivity.CallbackManager, new MyFacebookCallback(Element as FacebookLoginButton));
+
+                SetNativeControl(fbLoginbBtnCtrl);
+
+                Control.SetOnTouchListener(new MyTouchListener(fbLoginBtnView));
+
+            }
+
+
+        }
+        public class MyTouchListener : Java.Lang.Object, Android.Views.View.IOnTouchListener
+        {
+            FacebookLoginButton fbLoginBtnView;
+            public MyTouchListener(FacebookLoginButton fbLoginBtnView)
+            {
+                this.fbLoginBtnView = fbLoginBtnView;
+            }
+
+
+            public bool OnTouch(Android.Views.View v, MotionEvent e)
+            {
+                if (e.Action == MotionEventActions.Up)
+                {
+                    fbLoginBtnView.OnTouch?.Invoke();
+                }
+                // Returning false leaves the event unconsumed so the button still performs its own
+                // click and login.
+                return false;
+            }
+        }
+       
+
+        private class MyFacebookCallback : Java.Lang.Object, IFacebookCallback
+        {
+
+            FacebookLoginButton view;
+            public MyFacebookCallback(FacebookLoginButton view)
+            {
+                this.view = view;
+            }
+
+            /// <summary>
+            /// Stores the user id and token on the view as a side effect before returning the
+            /// token.
+            /// </summary>
+            public string getAccessToken(Java.Lang.Object result)
+            {
+                // Assumes the result is a LoginResult; any other type makes the next line throw.
+                var my = result as LoginResult;
+                view.UserId = my.AccessToken.UserId;
+                view.Token = my.AccessToken.Token;
+                return my.AccessToken.Token;
+            }
+
+            public void OnCancel()
+            {
+                view.OnCancel?.Execute(null);
+            }
+
+            public void OnError(FacebookException fbException)
+            {
+                view.OnError?.Execute(fbException.Message);
+                    }
+
+            public void OnSuccess(Java.Lang.Object result)
+            {
+                view.OnSuccess?.Execute(getAccessToken(result));
+            }
+        }
+
+        /// <summary>
+        /// Unregisters from the shared callback manager so a disposed button receives no further
+        /// login results; the disposed flag prevents doing this twice.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            try
+            {
+                if (disposing && !this.disposed)
+                {
+                    if (Control != null)
+                    {
+                        (Control as LoginButton).UnregisterCallback(MainActivity.CallbackManager);
+                        Control.Dispose();
+                    }
+
+                    disposed = true;
+                }
+
+            }
+            catch (Exception)
+            {
+
+            }
+
+        }
+
+
+
+
+    }
+
+}
