@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using View = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(BrataTec.CustomControls.ChatEntry), typeof(BrataTec.Droid.EntryChat))]
 namespace BrataTec.Droid
 {
     public class EntryChat : EntryRenderer

@@ -15,6 +15,7 @@ using Xamarin.Facebook;
 using Xamarin.Facebook.Login.Widget;
 using Xamarin.Facebook.Login;
 
+[assembly: ExportRenderer(typeof(BrataTec.FacebookLoginButton), typeof(BrataTec.Droid.FacebookLoginButtonRenderer))]
 namespace BrataTec.Droid
 {
     public class FacebookLoginButtonRenderer : ViewRenderer
@@ -97,7 +98,7 @@ namespace BrataTec.Droid
         }
        
 
-        private class MyFacebookCallback : Java.Lang.Object, IFacebookCallback
+        private class MyFacebookCallback : Java.Lang.Object, IFacebookCallback, GraphRequest.IGraphJSONObjectCallback
         {
 
             FacebookLoginButton view;
@@ -129,9 +130,25 @@ namespace BrataTec.Droid
                 view.OnError?.Execute(fbException.Message);
                     }
 
+            /// <summary>
+            /// After the token is handed on, the profile is read: the e-mail through the Graph "me"
+            /// request, whose answer fills the view and raises OnReady.
+            /// </summary>
             public void OnSuccess(Java.Lang.Object result)
             {
                 view.OnSuccess?.Execute(getAccessToken(result));
+                var request = GraphRequest.NewMeRequest((result as LoginResult).AccessToken, this);
+                request.Parameters = new Bundle();
+                request.Parameters.PutString("fields", "id,name,email");
+                request.ExecuteAsync();
+            }
+
+            public void OnCompleted(Org.Json.JSONObject me, GraphResponse response)
+            {
+                view.UserName = me.OptString("name");
+                view.UserEmail = me.OptString("email");
+                view.UserPic = Profile.CurrentProfile?.GetProfilePictureUri(200, 200).ToString();
+                view.OnReady?.Execute(null);
             }
         }
 

@@ -30,7 +30,7 @@ namespace Java.Lang
     {
         public object Value { get; }
         public Boxed(object value) { Value = value; }
-        public override string ToString() => System.Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
+        public override string ToString() => Value is bool b ? (b ? "true" : "false") : System.Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
         public override bool Equals(object obj) => obj is Boxed b && Equals(Value, b.Value);
         public override int GetHashCode() => Value?.GetHashCode() ?? 0;
     }

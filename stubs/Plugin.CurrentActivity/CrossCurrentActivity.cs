@@ -1,0 +1,15 @@
+// Stand-in for Plugin.CurrentActivity: the activity in front, for plugins that need one.
+using Android.App;
+using Android.OS;
+
+namespace Plugin.CurrentActivity
+{
+    public class CrossCurrentActivity
+    {
+        public static CrossCurrentActivity Current { get; } = new CrossCurrentActivity();
+
+        public Activity Activity { get; set; }
+
+        public void Init(Activity activity, Bundle bundle) => Activity = activity;
+    }
+}
