@@ -5,10 +5,10 @@ using Xamarin.Forms.Xaml;
 
 namespace BrataTec
 {
-    [XamlFilePath("Pages/App.xaml")]
     public partial class App : Application
     {
         public static string KEY_MESSAGE = "GetMessageToChat";
+        public static string ApplicationName = "Votemee";
         public static string DatabasePath = string.Empty;
 
         public static int ScreenHeight { get; set; }

@@ -2,17 +2,12 @@ using System;
 using Plugin.InAppBilling;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BrataTec.Extensions;
 using Xamarin.Essentials;
 using FFImageLoading.Forms;
-using BrataTec.Resources;
-using BrataTec.Config;
 using static BrataTec.App;
-using BrataTec.Tools;
 
 namespace BrataTec
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GiftsShopPage : ContentPage
     {
         private AnimatedImage champanges;
@@ -445,91 +440,6 @@ namespace BrataTec
             });
 
             return sendButton;
-        }
-
-        private void champanges_Tapped(object sender, EventArgs e)
-        {
-        }
-
-        private void wine_Tapped(object sender, EventArgs e)
-        {
-        }
-
-        private void margarite_Tapped(object sender, EventArgs e)
-        {
-        }
-
-        private void coffee_Tapped(object sender, EventArgs e)
-        {
-        }
-
-        private void heart_Tapped(object sender, EventArgs e)
-        {
-        }
-
-        private void kiss_Tapped(object sender, EventArgs e)
-        {
-        }
-
-        private void rose_Tapped(object sender, EventArgs e)
-        {
-        }
-
-        private void chocolate_Tapped(object sender, EventArgs e)
-        {
-        }
-
-        private void ring_Tapped(object sender, EventArgs e)
-        {
-        }
-
-        private void crown_Tapped(object sender, EventArgs e)
-        {
-        }
-
-        private void jewelry_Tapped(object sender, EventArgs e)
-        {
-        }
-
-        private async void Sends10_Clicked(object sender, EventArgs e)
-        {
-        }
-
-        private async void Send50_Clicked(object sender, EventArgs e)
-        {
-        }
-
-        private async void Sends100_Clicked(object sender, EventArgs e)
-        {
-        }
-
-        private async void Send300_Clicked(object sender, EventArgs e)
-        {
-        }
-
-        private async void Send700_Clicked(object sender, EventArgs e)
-        {
-        }
-
-        private async void Send1000_Clicked(object sender, EventArgs e)
-        {
-        }
-
-        private async void Send3000_Clicked(object sender, EventArgs e)
-        {
-        }
-
-        private async void Send10000_Clicked(object sender, EventArgs e)
-        {
-        }
-
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-        }
-
-        private async void specialoffer_Clicked(object sender, EventArgs e)
-        {
         }
     }
 }

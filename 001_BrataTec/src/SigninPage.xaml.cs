@@ -87,7 +87,7 @@ namespace BrataTec
 
         void Handle_Signup_Clicked(object sender, System.EventArgs e)
         {
-            Navigation.PushAsync(new LoginPage(isEdit : false));
+            Navigation.PushAsync(new LoginPage(popup : false));
         }
 	}
 }

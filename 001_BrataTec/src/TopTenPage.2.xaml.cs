@@ -1,6 +1,4 @@
 using System;
-using Firebase.Storage;
-using Plugin.Geolocator;
 using Xamarin.Essentials;
 using BrataTec.Pages;
 

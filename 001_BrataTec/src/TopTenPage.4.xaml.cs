@@ -1,18 +1,15 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using FFImageLoading.Cache;
 using BrataTec.Helpers;
 using BrataTec.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static BrataTec.Models.UserObject;
+using static BrataTec.UserObject;
 
 
 namespace BrataTec
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Pages/TopTenPage.xaml")]
     public partial class TopTenPage : ContentPage
     {
         /// <summary>
@@ -39,9 +36,9 @@ namespace BrataTec
 
         private async void ChatLogic(AnimatedImage chatButton, string userID)
         {
-            // First throws if no item in Items has this ID, so the user must be one of the listed
-            // items.
-            UserObject obj = (from user in Items
+            // First throws if no item in listuserobj has this ID, so the user must be one of the
+            // listed items.
+            UserObject obj = (from user in listuserobj
                               where user.GetID == userID
                               select user).First<UserObject>();
             // Both checks use a strict comparison, so a balance of exactly 10000 counts as too

@@ -1,6 +1,5 @@
 using Firebase;
 using FFImageLoading.Transformations;
-using FFImageLoading.Config;
 using FFImageLoading;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
@@ -22,7 +21,6 @@ using Xamarin.Essentials;
 
 namespace BrataTec
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class TopTenPage : ContentPage
     {
         /// <summary>
@@ -38,7 +36,7 @@ namespace BrataTec
                 Device.BeginInvokeOnMainThread(async () => {
                     // Re-enabling waits for PushAsync to finish, so the button stays disabled
                     // until the shop page is on the navigation stack.
-                    await Navigation.PushAsync(new GiftsShopPage(userID));
+                    await Navigation.PushAsync(new GiftsShopPage(userId));
                     (sender as AnimatedImage).IsEnabled = true;
                 });
             });

@@ -38,15 +38,15 @@ namespace BrataTec
                 if (CurrentUser.User.getGender == "F")
                 {
                     mode = "M";
-                    Female.Source = ImageSource.FromResource("BrataTec.Images.woman.png", assembly: null);
-                    Male.Source = ImageSource.FromResource("BrataTec.Images.MaleRed.png", assembly: null);
+                    Female.Source = ImageSource.FromResource("BrataTec.Images.woman.png", sourceAssembly: null);
+                    Male.Source = ImageSource.FromResource("BrataTec.Images.MaleRed.png", sourceAssembly: null);
                 }
 
                 if (CurrentUser.User.getGender == "M")
                 {
                     mode = "F";
-                    Female.Source = ImageSource.FromResource("BrataTec.Images.FemaleRed.png", assembly: null);
-                    Male.Source = ImageSource.FromResource("BrataTec.Images.male.png", assembly: null);
+                    Female.Source = ImageSource.FromResource("BrataTec.Images.FemaleRed.png", sourceAssembly: null);
+                    Male.Source = ImageSource.FromResource("BrataTec.Images.male.png", sourceAssembly: null);
                 }
                 loadData();
             }
@@ -58,8 +58,8 @@ namespace BrataTec
             if (mode != "F")
             {
                 mode = "F";
-                Female.Source = ImageSource.FromResource("BrataTec.Images.FemaleRed.png", assembly: null);
-                Male.Source = ImageSource.FromResource("BrataTec.Images.male.png", assembly: null);
+                Female.Source = ImageSource.FromResource("BrataTec.Images.FemaleRed.png", sourceAssembly: null);
+                Male.Source = ImageSource.FromResource("BrataTec.Images.male.png", sourceAssembly: null);
                 loadData();
             }
         }
@@ -68,8 +68,8 @@ namespace BrataTec
         {
             if (mode != "M")
             {
-                Female.Source = ImageSource.FromResource("BrataTec.Images.woman.png", assembly: null);
-                Male.Source = ImageSource.FromResource("BrataTec.Images.MaleRed.png", assembly: null);
+                Female.Source = ImageSource.FromResource("BrataTec.Images.woman.png", sourceAssembly: null);
+                Male.Source = ImageSource.FromResource("BrataTec.Images.MaleRed.png", sourceAssembly: null);
                 // mode is set before loadData because the load reads it to pick the list.
                 mode = "M";
                 loadData();
@@ -119,6 +119,7 @@ namespace BrataTec
         private void downloadUsersData(Hashtable list)
         {
             listuser.Clear();
+            listuserobj.Clear();
             // The list is shown only once, after the last entry is added. With an empty table
             // nothing is shown and the spinner keeps running.
             foreach (string key in list.Keys)
@@ -129,6 +130,7 @@ namespace BrataTec
                 UserObject userobj = UserObject.GetUserObjectByAuthId(userId);
                 int citeste = Convert.ToInt32(key);
                 listuser.Add(new ToptenObject(citeste, userobj));
+                listuserobj.Add(userobj);
                 if (list.Count == listuser.Count)
                 {
                     // Display goes through the main thread because this callback may come from the
@@ -576,6 +578,7 @@ namespace BrataTec
                 images[i].Source = l[i].User.getImageURL;
                 nameLabels[i].Text = l[i].User.Name;
                 ageLabels[i].Text = ", " + l[i].User.GetAge();
+                giftButtons[i].ClassId = l[i].User.AuthID;
 
                 // The user's own row is matched only while the shown gender equals their own. It
                 // hides the chat and gift buttons and shows the animation instead.

@@ -1,6 +1,5 @@
 using System;
 using BrataTec.Helpers;
-using BrataTec.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

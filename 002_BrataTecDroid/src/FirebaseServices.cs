@@ -964,5 +964,23 @@ namespace BrataTec.Droid
                     .GetReference(propertyPath);
             databaseRef.RemoveValueAsync();
         }
+
+        public System.Threading.Tasks.Task ignorePoint(string userId, string mode)
+        {
+            var done = new TaskCompletionSource<bool>();
+            DatabaseReference pointRef = FirebaseDatabase.GetInstance(Constant.FirebaseURL)
+                    .GetReference("metatop10").Child(mode).Child(userId);
+            pointRef.AddListenerForSingleValueEvent(new ValueEventListener(s =>
+            {
+                pointRef.SetValue(Convert.ToInt32(s.Value?.ToString() ?? "0") + 1);
+                done.SetResult(true);
+            }));
+            return done.Task;
+        }
+
+        public ChatsAnimations GetChatsAnimations()
+        {
+            return new ChatsAnimations();
+        }
     }
 }

@@ -3,7 +3,6 @@ using System;
 using Xamarin.Forms;
 
 using BrataTec.Helpers;
-using static BrataTec.Helpers.Settings;
 using BrataTec.Pages;
 
 namespace BrataTec.Cells

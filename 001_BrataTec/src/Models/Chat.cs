@@ -4,7 +4,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using BrataTec.Helpers;
-using BrataTec.Views.MainPages;
 
 namespace BrataTec.Models
 {

@@ -157,7 +157,7 @@ namespace BrataTec.Views
 
 				Device.BeginInvokeOnMainThread(async () =>
 				{
-					await Navigation.PushAsync(new Pages.GiftsShopPage(userID));
+					await Navigation.PushAsync(new GiftsShopPage(userID));
 
 					(sender as AnimatedImage).IsEnabled = true;
 				});

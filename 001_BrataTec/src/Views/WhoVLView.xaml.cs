@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using BrataTec.Element;
 using BrataTec.Helpers;
 using BrataTec.Models;
 using BrataTec.Pages;

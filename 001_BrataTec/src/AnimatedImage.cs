@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace BrataTec
+{
+    /// <summary>
+    /// An image that is tapped through the TapGestureRecognizer the XAML gives it.
+    /// </summary>
+    public class AnimatedImage : Image
+    {
+    }
+}
