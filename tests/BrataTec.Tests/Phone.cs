@@ -4,7 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
+using SkiaSharp;
 
 namespace BrataTec.Tests
 {
@@ -15,7 +17,9 @@ namespace BrataTec.Tests
         public Dictionary<string, string> Settings { get; } = new Dictionary<string, string>();
 
         /// <summary>Starts the app, runs the commands, quits; returns all the host printed.</summary>
-        public string Run(params string[] commands)
+        public string Run(params string[] commands) => Run((IEnumerable<string>)commands);
+
+        public string Run(IEnumerable<string> commands)
         {
             var host = Path.Combine(AppContext.BaseDirectory, "DroidHost.dll");
             var start = new ProcessStartInfo("dotnet", $"\"{host}\"")
@@ -42,6 +46,51 @@ namespace BrataTec.Tests
 
         /// <summary>The Firebase stand-in's data as the app left it.</summary>
         public JObject Firebase => JObject.Parse(File.ReadAllText(DataFile));
+
+        /// <summary>The account id (Firebase uid) of an e-mail.</summary>
+        public string UserId(string email) =>
+            ((JObject)Firebase["accounts"]).Properties().First(p => (string)p.Value["email"] == email).Name;
+
+        /// <summary>A user's profile as Firestore holds it.</summary>
+        public JToken Profile(string email) => Firebase["firestore"]["Votemee/main/Users/" + UserId(email)];
+
+        /// <summary>A value of the realtime database, or null.</summary>
+        public JToken Database(string path) => Firebase["database"]?.SelectToken(path.Replace('/', '.'));
+
+        /// <summary>Makes the gallery and the camera return a JPEG of the given size.</summary>
+        public void HasPicture(int width = 800, int height = 600)
+        {
+            var file = Path.Combine(Home, "picture.jpg");
+            using (var bitmap = new SKBitmap(width, height))
+            using (var canvas = new SKCanvas(bitmap))
+            {
+                canvas.Clear(SKColors.Coral);
+                canvas.Flush();
+                using var stream = File.Create(file);
+                bitmap.Encode(stream, SKEncodedImageFormat.Jpeg, 90);
+            }
+            Settings["MEDIA_STUB_PICTURE"] = file;
+        }
+
+        /// <summary>From the login page: signs up a new user (1995-04-02, password secret12) and lands on ProfilePage.</summary>
+        public static string[] SignUp(string name, string email, bool woman) => new[]
+        {
+            "waitfor Create New Account", "tap Create New Account", $"type nameEntry {name}", $"type emailEntry {email}",
+            "type passwordEntry secret12", "date birthdayPicker 1995-04-02", $"pick genderPicker {(woman ? 1 : 0)}",
+            "tap signupButton", "waitfor PAGE ProfilePage"
+        };
+
+        /// <summary>From ProfilePage: uploads the phone's picture as the user's photo (needs HasPicture).</summary>
+        public static readonly string[] AddPhoto = { "tap addphoto", "tap imgPic", "tap uploadButton", "waitfor PAGE ProfilePage" };
+
+        /// <summary>From ProfilePage: logs out back to the login page.</summary>
+        public static readonly string[] LogOut = { "tap logout", "waitfor Create New Account" };
+
+        /// <summary>From the login page: signs in with e-mail (password secret12).</summary>
+        public static string[] SignIn(string email) => new[]
+        {
+            "waitfor Create New Account", "tap Login with Email", $"type emailEntry {email}", "type passEntry secret12", "tap loginButton"
+        };
 
         /// <summary>Puts a branch that the server fills into the realtime database.</summary>
         public void PutServerData(string path, JToken value)
