@@ -71,9 +71,9 @@ namespace BrataTec
         /// <summary>
         /// Reads the profile from Firestore and the flags ChatBadge and NotificationsEnabled from
         /// Users/id in the realtime database; the result becomes User unless another user was set
-        /// meanwhile.
+        /// meanwhile. Then ready runs.
         /// </summary>
-        public void RefreshUserData()
+        public void RefreshUserData(Action ready = null)
         {
             var before = _user;
             var id = FirebaseServices.GetUserId();
@@ -93,6 +93,7 @@ namespace BrataTec
                             user.NotificationsEnabled = notifications;
                             _user = user;
                         }
+                        ready?.Invoke();
                     });
                 });
             });

@@ -118,6 +118,21 @@ namespace BrataTec
         {
             Task.Run(async () =>
                 {
+                    //send online statuses from time to time
+
+                    Task.Run(async () =>
+                    {
+                        // Runs for the life of the process and reports the user signed in at the
+                        // time as online once a minute (nobody while signed out), so a sign-in
+                        // later in the run is reported too. Nothing stops it.
+                        while (true)
+                        {
+                            await Task.Delay(60 * 1000);
+
+                            Helpers.RoutineManager.ImOnline();
+                        }
+                    });
+
                     if (_firebaseService.IsUserSigned())
                     {
                         Device.BeginInvokeOnMainThread(() =>
@@ -139,20 +154,6 @@ namespace BrataTec
                         await Task.Yield();
                         Helpers.ListsManager.Instance.DownloadAll();
                         Helpers.RoutineManager.Instance.RefreshCurrentUserLevel();
-
-                        //send online statuses from time to time
-
-                        Task.Run(async () =>
-                        {
-                            // Runs for the life of the process and reports the user as online once
-                            // a minute. Nothing stops it, and starting it again adds another loop.
-                            while (true)
-                            {
-                                await Task.Delay(60 * 1000);
-
-                                Helpers.RoutineManager.ImOnline();
-                            }
-                        });
                     }
                     else
                     {

@@ -97,6 +97,7 @@ namespace BrataTec
                             if (!(WhoIBoughtChat.ContainsKey(userData.AuthID) && WhoBoughtMeChat.ContainsKey(userData.AuthID)))
                             {
                                 _firebaseService.saveVote(new VoteObject(Constant.BoughtChat, userData.AuthID, CurrentUser.User.AuthID));
+                                WhoIBoughtChat[userData.AuthID] = RoutineManager.UnixTimeStamp();
                             }
                         }
                         listuser.Add(tempBinObj);

@@ -40,6 +40,12 @@ namespace BrataTec
                 ProtoUserObject protoUserObject = ProtoUserObject.GetProtoUserObjectByAuthId(_firebaseService.GetUserId());
                 CurrentUser.Instance.Refresh();
                 CurrentUser.Instance.RefreshUserData();
+                // A user the local cache doesn't hold yet (signed up on another phone) comes from
+                // the server.
+                while (CurrentUser.User == null)
+                {
+                    await Task.Delay(100);
+                }
 
                 Device.BeginInvokeOnMainThread(() =>
                 {

@@ -26,8 +26,7 @@ namespace BrataTec
 
         /// <summary>
         /// Each handler is bound to one ranked slot, so the index must match that slot's position
-        /// in listuser. Tapping a slot when listuser holds fewer entries than its index throws
-        /// ArgumentOutOfRangeException, e.g. the tenth slot with only seven users.
+        /// in listuser. The slots past the entries of listuser are hidden, so they take no tap.
         /// </summary>
         private void userPicture_Clicked(object sender, EventArgs e)
         {

@@ -93,9 +93,9 @@ namespace BrataTec
                         _firebaseService.getTopTen(mode, delegate (Hashtable list)
                         {
                             // The grid is made visible before user data is fetched, so it can show
-                            // old slot contents briefly.
+                            // old slot contents briefly; an empty ranking hides it.
                             toplist = list;
-                            maingrid.IsVisible = true;
+                            maingrid.IsVisible = list.Count > 0;
                             downloadUsersData(toplist);
                         });
                     });
@@ -472,8 +472,8 @@ namespace BrataTec
             });
 
             // Each array below holds one control per slot in screen order. More than ten entries
-            // would run past the end. With fewer entries the extra slots keep whatever they showed
-            // before.
+            // would run past the end. With fewer entries the extra slots are hidden, so no old row
+            // shows and no tap reaches a slot past the list.
             CachedImage[] images =
                 {
                      username,
@@ -572,6 +572,11 @@ namespace BrataTec
                     availability9,
                     availability10
                 };
+
+            for (int i = 0; i < images.Length; i++)
+            {
+                ((View)images[i].Parent.Parent).IsVisible = i < l.Count;
+            }
 
             for(int i =0; i < l.Count; i++)
             {

@@ -360,6 +360,8 @@ namespace BrataTec
         internal void setUser(UserObject user, int idx)
         {
             currentUser = user;
+            // An empty queue (nobody to vote) leaves the card blank and its input off.
+            if (user == null) return;
             userImage.Source = user.getImageURL;
             interactionsEnabled = false;
 

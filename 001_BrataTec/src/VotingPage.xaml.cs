@@ -92,8 +92,8 @@ namespace BrataTec
             _firebaseService = DependencyService.Get<IFirebaseServices>();
             toptenbanner.IsVisible = false;
             StatusManager.Instance.Refresh();
-            notificationbubble.IsVisible = "true".Equals(CurrentUser.User.NotificationsEnabled);
-            MessageBubble.IsVisible = "true".Equals(CurrentUser.User.ChatBadge);
+            notificationbubble.IsVisible = "true".Equals(CurrentUser.User?.NotificationsEnabled);
+            MessageBubble.IsVisible = "true".Equals(CurrentUser.User?.ChatBadge);
             waitingWheel.IsRunning = false;
             waitingWheel.IsVisible = false;
             

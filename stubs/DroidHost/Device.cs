@@ -279,12 +279,19 @@ namespace DroidHost
             }
         }
 
-        static string SourceName(ImageSource source) => (source as FileImageSource)?.File ?? (source as UriImageSource)?.Uri?.ToString();
+        static string SourceName(ImageSource source) => (source as FileImageSource)?.File ?? (source as UriImageSource)?.Uri?.ToString() ?? ResourceName(source as StreamImageSource);
+
+        /// <summary>The embedded resource an ImageSource.FromResource source reads (its stream reader keeps the name), or null.</summary>
+        static string ResourceName(StreamImageSource source)
+        {
+            var reader = (source?.Stream?.Target?.GetType().GetField("stream")?.GetValue(source.Stream.Target) as Delegate)?.Target;
+            return reader?.GetType().GetField("resource")?.GetValue(reader) as string;
+        }
 
         static string OneLine(string text) => text == null ? null : Regex.Replace(text.Trim(), @"\s*\r?\n\s*", " ");
 
         /// <summary>
-        /// The topmost (drawn last) visible element whose x:Name or text is the target, or a label
+        /// The topmost (drawn last) visible element whose x:Name, text or ClassId is the target, or a label
         /// with a span of that text (and the span).
         /// </summary>
         static (VisualElement element, Span span) Find(string target, Func<VisualElement, bool> kind = null)
@@ -294,7 +301,7 @@ namespace DroidHost
             var found = default((VisualElement, Span));
             foreach (var (element, row) in shown.Where(s => kind == null || kind(s.element)))
             {
-                if ((names.TryGetValue(element, out var name) && name == target) || OneLine(Text(element)) == target)
+                if ((names.TryGetValue(element, out var name) && name == target) || OneLine(Text(element)) == target || element.ClassId == target)
                     found = (element, null);
                 foreach (var span in (element as Label)?.FormattedText?.Spans.Where(s => s.Text == target) ?? Enumerable.Empty<Span>())
                     found = (element, span);
@@ -323,7 +330,11 @@ namespace DroidHost
                 set(element);
         }
 
-        /// <summary>What a finger tap on the element runs: its native control, its click, the tap gesture or Touched event of it or the nearest element it is in, or its list row.</summary>
+        /// <summary>
+        /// What a finger tap on the element runs: its native control, its click, the tap gesture or
+        /// Touched event of it or the nearest element it is in, or its list row; else, as for a
+        /// swipe, of the topmost element inside it that takes taps (where the finger lands on its content).
+        /// </summary>
         void Tap(string target)
         {
             var (element, span) = Find(target);
@@ -340,7 +351,10 @@ namespace DroidHost
                 spanTaps.ForEach(t => t.SendTapped((View)element));
                 return;
             }
+            var ancestors = new List<Element>();
             for (Element e = element; e != null; e = e.Parent)
+                ancestors.Add(e);
+            foreach (var e in ancestors.Concat(Visible(element, null).Select(s => s.element).Reverse()))
             {
                 if (e is VisualElement visual && Platform.GetRenderer(visual)?.View is Android.Views.View native)
                 {

@@ -23,10 +23,12 @@ namespace Plugin.InAppBilling
 
         public Task DisconnectAsync() => Task.CompletedTask;
 
-        public Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType, string payload)
+        /// <summary>The store answers after its purchase screen, so never within the call.</summary>
+        public async Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType, string payload)
         {
+            await Task.Yield();
             if (!answerPaid)
-                return Task.FromResult<InAppBillingPurchase>(null);
+                return null;
             var purchase = new InAppBillingPurchase
             {
                 Id = "GPA." + Guid.NewGuid().ToString("N"),
@@ -35,7 +37,7 @@ namespace Plugin.InAppBilling
                 State = PurchaseState.Purchased
             };
             unconsumed[purchase.PurchaseToken] = purchase;
-            return Task.FromResult(purchase);
+            return purchase;
         }
 
         /// <summary>Consumes a bought, not yet consumed purchase; anything else gives null.</summary>

@@ -128,10 +128,11 @@ namespace Xamarin.Facebook.Login
 
         public void LogOut() => Profile.CurrentProfile = null;
 
-        /// <summary>Starts the login activity: the Facebook app signs in the device's account, or the user cancels.</summary>
+        /// <summary>Starts the login activity: the Facebook app signs in the device's account, or the user cancels, after a second as a person takes.</summary>
         internal void LogIn(Activity activity) =>
             activity.StartActivityForResult(new Intent("com.facebook.LOGIN"), RequestCode, intent =>
             {
+                System.Threading.Thread.Sleep(1000);
                 var account = Environment.GetEnvironmentVariable("FACEBOOK_STUB_ACCOUNT");
                 return account == null ? (Result.Canceled, null) : (Result.Ok, new Intent().PutExtra("account", account));
             });

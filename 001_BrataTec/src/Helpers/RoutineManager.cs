@@ -296,7 +296,8 @@ namespace BrataTec.Helpers
         /// The level follows the points of the user's profile on the server: level 1, plus one for
         /// each threshold (the Key of each entry of LevelsDescriptions/gender/Face) the points have
         /// reached. Each level passed adds 10,000 credits and a ChangeLevel notification with that
-        /// level's title and message.
+        /// level's title and message. It works on the current user as read again from the server,
+        /// so no read of the user still under way can put the old level back.
         /// </summary>
         public void RefreshCurrentUserLevel()
         {
@@ -305,8 +306,15 @@ namespace BrataTec.Helpers
             {
                 return;
             }
-            _firebaseService.getUser(id, (me) =>
+            // Reading User starts the loading of the account's user before the read below.
+            var loading = CurrentUser.User;
+            CurrentUser.Instance.RefreshUserData(() =>
             {
+                var me = CurrentUser.User;
+                if (me?.AuthID != id)
+                {
+                    return;
+                }
                 _firebaseService.getLevelsDescriptions(me.Gender, "Face", (levels) =>
                 {
                     var reached = levels.Where(l => l.Key <= me.GetPoints).ToList();
@@ -322,13 +330,6 @@ namespace BrataTec.Helpers
                     }
                     me.Level = level.ToString();
                     me.addCredits(10000 * (level - old), _firebaseService);
-                    var current = CurrentUser.User;
-                    if (current?.AuthID == id)
-                    {
-                        current.Level = me.Level;
-                        current.Credits = me.Credits;
-                        current.Points = me.Points;
-                    }
                     for (int passed = old + 1; passed <= level; passed++)
                     {
                         Notify(id, "ChangeLevel", id, reached[passed - 2].Title, reached[passed - 2].Message);

@@ -102,12 +102,14 @@ namespace BrataTec.Views
         }
 
         /// <summary>
-        /// Appends new wrappers without clearing existing items. A null list adds nothing.
+        /// Replaces the items with new wrappers, so a repeat visit shows each notification once. A
+        /// null list changes nothing.
         /// </summary>
         public void setTheList(List<BindNotificationObject> list)
         {
             if (list != null)
             {
+                notification.Clear();
                 foreach (var item in list)
                 {
                     notification.Add(new BindNotificationObject(item.notification, item.unixtime));
