@@ -446,6 +446,7 @@ namespace BrataTec
                                 user = null;
                                 chatRequestUser = null;
                                 chatIconButton.IsVisible = true;
+                                chatIconButton.IsEnabled = true;
                                 waitingWheelChat.IsVisible = false;
                                 waitingWheelChat.IsRunning = false;
                             });

@@ -1,13 +1,28 @@
 // Chats (JOBS.md 13) and push messages (18), on the device host with users made through the app.
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using Xunit.Abstractions;
 
 namespace BrataTec.Tests
 {
     public class ChatTests
     {
+        readonly ITestOutputHelper log;
+
+        public ChatTests(ITestOutputHelper log) => this.log = log;
+
         static readonly string[] ToProfile = { "back", "back", "back", "waitfor PAGE ProfilePage" };
+
+        string Run(Phone phone, IEnumerable<string> commands)
+        {
+            var screen = phone.Run(commands);
+            log.WriteLine(screen);
+            Assert.DoesNotContain("TIMEOUT", screen);
+            Assert.DoesNotContain("DISABLED", screen);
+            return screen;
+        }
 
         [Fact]
         public void ChatIsBoughtOnceForItsPriceThenCarriesMessagesBothWays()
@@ -17,7 +32,7 @@ namespace BrataTec.Tests
             // The next start raises Bob to level 2, which adds the 10,000 credits a chat costs.
             phone.PutServerData("LevelsDescriptions/M/Face/0", JObject.FromObject(new { Title = "Level 2", Message = "Up" }));
             // Short of credits: No leaves all as it was; Yes offers the credits shop, which ends unpaid.
-            var short_ = phone.Run(GiftTests.TwoUsers().Concat(GiftTests.ToVoting).Concat(new[]
+            var short_ = Run(phone, GiftTests.TwoUsers().Concat(GiftTests.Voting("Ana")).Concat(new[]
             {
                 "answer no", "tap chatIconButton", "tap chatIconButton", "waitfor PAGE ShopPage", "tap buyButton"
             }));
@@ -30,22 +45,21 @@ namespace BrataTec.Tests
             Assert.Equal("1000", (string)phone.Profile("bob@example.com")["Credits"]);
             string ana = phone.UserId("ana@example.com"), bob = phone.UserId("bob@example.com");
 
-            var bought = phone.Run(new[] { "waitfor PAGE ProfilePage" }.Concat(GiftTests.ToVoting).Concat(new[]
+            var bought = Run(phone, new[] { "waitfor PAGE ProfilePage" }.Concat(GiftTests.Voting("Ana")).Concat(new[]
             {
                 "tap chatIconButton", "waitfor PAGE ChatPage", "type chatTextInput Hello", "tap chatInput",
                 "back", "waitfor PAGE VotingPage", "tap chatIconButton", "waitfor PAGE ChatPage"
             }).Concat(ToProfile).Concat(Phone.LogOut).Concat(Phone.SignIn("ana@example.com")).Concat(new[] { "waitfor PAGE ProfilePage" })
-                .Concat(GiftTests.ToVoting).Concat(new[] { "screen", "tap topten", "waitfor PAGE AllChatsPage", "tap Bob", "waitfor Hello", "back" }));
-            System.IO.File.WriteAllText("/tmp/chats/bought.txt", bought);
+                .Concat(GiftTests.Voting("Bob")).Concat(new[] { "screen", "tap topten", "waitfor PAGE AllChatsPage", "tap Bob", "waitfor Hello", "back" }));
             var chats = (JObject)phone.Database("Chats/" + bob);
             var id = chats.Properties().Single().Name;
             var seen = (string)phone.Database($"Chats/{ana}/{id}/seenStatus");
 
-            var replied = phone.Run(new[] { "waitfor PAGE ProfilePage" }.Concat(GiftTests.ToVoting).Concat(new[]
+            var replied = Run(phone, new[] { "waitfor PAGE ProfilePage" }.Concat(GiftTests.Voting("Bob")).Concat(new[]
             {
                 "tap chatIconButton", "waitfor PAGE ChatPage", "type chatTextInput Hi Bob", "tap chatInput", "wait 1"
             }).Concat(ToProfile).Concat(Phone.LogOut).Concat(Phone.SignIn("bob@example.com")).Concat(new[] { "waitfor PAGE ProfilePage" })
-                .Concat(GiftTests.ToVoting).Concat(new[] { "screen", "tap topten", "waitfor PAGE AllChatsPage", "tap Ana", "waitfor Hi Bob" }));
+                .Concat(GiftTests.Voting("Ana")).Concat(new[] { "screen", "tap topten", "waitfor PAGE AllChatsPage", "tap Ana", "waitfor Hi Bob" }));
 
             // Bought once, for 10,000 credits, with the BoughtChat vote both ways; reopened without asking.
             Assert.Equal(1, bought.Split("Open the chat with this person").Length - 1);
@@ -75,7 +89,7 @@ namespace BrataTec.Tests
         {
             var phone = new Phone();
             phone.Run(Phone.SignUp("Ana", "ana@example.com", true));
-            var screen = phone.Run(new[] { "waitfor PAGE ProfilePage", "tap voting", "tap Face", "waitfor PAGE VotingPage", "screen",
+            var screen = Run(phone, new[] { "waitfor PAGE ProfilePage", "tap voting", "tap Face", "waitfor PAGE VotingPage", "screen",
                 $"push {phone.UserId("ana@example.com")} Chat|New message" });
 
             var shown = screen.Split("PAGE VotingPage");

@@ -8,6 +8,7 @@ using Plugin.InAppBilling;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
+using Xunit.Abstractions;
 
 namespace BrataTec.Tests
 {
@@ -18,14 +19,15 @@ namespace BrataTec.Tests
             Phone.SignUp("Ana", "ana@example.com", true).Concat(Phone.AddPhoto).Concat(Phone.LogOut)
                 .Concat(Phone.SignUp("Bob", "bob@example.com", false)).Concat(Phone.AddPhoto);
 
-        internal static readonly string[] ToVoting = { "tap voting", "tap Face", "waitfor PAGE VotingPage" };
+        /// <summary>From ProfilePage to the voting page showing that user's card.</summary>
+        internal static IEnumerable<string> Voting(string card) => new[] { "tap voting", "tap Face", "waitfor PAGE VotingPage", "waitfor userNameLabel: " + card };
 
         [Fact]
         public void GiftShopGoesToTheStoreWhichAnswersUnpaid()
         {
             var phone = new Phone();
             phone.HasPicture();
-            var screen = phone.Run(TwoUsers().Concat(ToVoting).Concat(new[]
+            var screen = phone.Run(TwoUsers().Concat(Voting("Ana")).Concat(new[]
             {
                 "tap giftIconButton", "waitfor PAGE GiftsShopPage", "tap 0.99_1n", "tap 3.99_3n", "tap 10.000", "tap 10.000",
                 "tap BrataTec.Images.specialoffer.png", "screen"
@@ -45,11 +47,10 @@ namespace BrataTec.Tests
         {
             var phone = new Phone();
             phone.HasPicture();
-            var screen = phone.Run(Phone.SignUp("Bob", "bob@example.com", false).Concat(Phone.AddPhoto)
-                .Concat(new[] { "tap mygifts", "waitfor Nobody", "back" }).Concat(ToVoting).Concat(new[]
+            var screen = phone.Run(Phone.SignUp("Bob", "bob@example.com", false).Concat(Phone.AddPhoto).Concat(new[]
             {
-                "tap face", "waitfor PAGE TopTenPage", "tap boostButton", "waitfor PAGE BoostYourProfilePage",
-                "tap €3.99", "tap €7.99", "tap €14.99", "tap BrataTec.Images.showingsbanner.png"
+                "tap mygifts", "waitfor Nobody", "back", "tap voting", "tap Face", "waitfor PAGE VotingPage", "tap face", "waitfor PAGE TopTenPage",
+                "tap boostButton", "waitfor PAGE BoostYourProfilePage", "tap €3.99", "tap €7.99", "tap €14.99", "tap BrataTec.Images.showingsbanner.png"
             }));
 
             Assert.Contains("emptyListMessage: Nobody sent you a gift yet", screen);
@@ -69,6 +70,10 @@ namespace BrataTec.Tests
     [Collection(nameof(PaidGiftTests))]
     public class PaidGiftTests
     {
+        readonly ITestOutputHelper log;
+
+        public PaidGiftTests(ITestOutputHelper log) => this.log = log;
+
         [Fact]
         public void PaidGiftsReachTheReceiverAndOpenAFreeChat()
         {
@@ -79,12 +84,17 @@ namespace BrataTec.Tests
             foreach (var setting in settings)
                 Environment.SetEnvironmentVariable(setting.Key, setting.Value);
             var device = new DroidHost.Device();
-            string Run(IEnumerable<string> commands) => string.Concat(commands.Select(device.Run));
+            string Run(IEnumerable<string> commands)
+            {
+                var screen = string.Concat(commands.Select(device.Run));
+                log.WriteLine(screen);
+                Assert.DoesNotContain("TIMEOUT", screen);
+                return screen;
+            }
             try
             {
                 device.Start();
-                var setup = Run(GiftTests.TwoUsers().Concat(GiftTests.ToVoting).Concat(new[] { "tap giftIconButton", "waitfor PAGE GiftsShopPage" }));
-                System.IO.File.WriteAllText("/tmp/chats/setup.txt", setup);
+                Run(GiftTests.TwoUsers().Concat(GiftTests.Voting("Ana")).Concat(new[] { "tap giftIconButton", "waitfor PAGE GiftsShopPage" }));
                 InAppBillingImplementation.AnswerPaidForTests(true);
                 // Two gifts tapped at once: the second comes while the first purchase runs.
                 MainLoop.Current.Send(_ => { TapGift("0.99_1n"); TapGift("0.99_2n"); }, null);
@@ -93,7 +103,7 @@ namespace BrataTec.Tests
                 var bobChat = Run(new[] { "back", "waitfor PAGE VotingPage", "tap chatIconButton", "waitfor PAGE ChatPage" });
                 var ana = Run(new[] { "back", "back", "back", "waitfor PAGE ProfilePage" }.Concat(Phone.LogOut).Concat(Phone.SignIn("ana@example.com"))
                     .Concat(new[] { "waitfor PAGE ProfilePage", "tap mygifts", "waitfor PAGE MyGiftsPage" }));
-                var anaChat = Run(new[] { "back" }.Concat(GiftTests.ToVoting).Concat(new[] { "tap chatIconButton", "waitfor PAGE ChatPage" }));
+                var anaChat = Run(new[] { "back" }.Concat(GiftTests.Voting("Bob")).Concat(new[] { "tap chatIconButton", "waitfor PAGE ChatPage" }));
 
                 string ana_ = phone.UserId("ana@example.com"), bob = phone.UserId("bob@example.com");
                 var gifts = ((JObject)phone.Database("Gifts/" + ana_)).Properties().OrderBy(p => p.Name).Select(p => p.Value).ToList();
