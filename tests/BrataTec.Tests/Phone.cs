@@ -44,6 +44,21 @@ namespace BrataTec.Tests
             return output.Result + error.Result;
         }
 
+        /// <summary>A new phone holding this one's files (app folder, Firebase data, picture) and settings.</summary>
+        public Phone Copy()
+        {
+            var phone = new Phone();
+            foreach (var file in Directory.GetFiles(Home, "*", SearchOption.AllDirectories))
+            {
+                var to = Path.Combine(phone.Home, Path.GetRelativePath(Home, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(file, to);
+            }
+            foreach (var setting in Settings)
+                phone.Settings[setting.Key] = setting.Value.Replace(Home, phone.Home);
+            return phone;
+        }
+
         /// <summary>The Firebase stand-in's data as the app left it.</summary>
         public JObject Firebase => JObject.Parse(File.ReadAllText(DataFile));
 

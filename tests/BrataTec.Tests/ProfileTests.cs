@@ -36,9 +36,9 @@ namespace BrataTec.Tests
             return phone;
         });
 
-        public static Phone Three() => Copy(three.Value);
+        public static Phone Three() => three.Value.Copy();
 
-        public static Phone Matched() => Copy(matched.Value);
+        public static Phone Matched() => matched.Value.Copy();
 
         /// <summary>From ProfilePage: opens the voting cards and votes the card of name perfect.</summary>
         static string[] Vote(string name) => new[]
@@ -51,20 +51,6 @@ namespace BrataTec.Tests
             var output = phone.Run(commands);
             if (!output.Split("\nPAGE ").Last().Contains(last))
                 throw new InvalidOperationException("The users were not made:\n" + output);
-        }
-
-        static Phone Copy(Phone from)
-        {
-            var phone = new Phone();
-            foreach (var file in Directory.GetFiles(from.Home, "*", SearchOption.AllDirectories))
-            {
-                var to = Path.Combine(phone.Home, Path.GetRelativePath(from.Home, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(file, to);
-            }
-            foreach (var setting in from.Settings)
-                phone.Settings[setting.Key] = setting.Value;
-            return phone;
         }
 
         public static string[] Commands(params object[] parts) => parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray();

@@ -26,17 +26,7 @@ namespace BrataTec.Tests
             return phone;
         });
 
-        public static Phone Copy()
-        {
-            var phone = new Phone();
-            foreach (var file in Directory.GetFiles(world.Value.Home, "*", SearchOption.AllDirectories))
-            {
-                var to = Path.Combine(phone.Home, Path.GetRelativePath(world.Value.Home, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(file, to);
-            }
-            return phone;
-        }
+        public static Phone Copy() => world.Value.Copy();
 
         /// <summary>From the login page: signs in and opens VotingPage; its first card takes input a second later.</summary>
         public static string[] StartVoting(string email) =>
