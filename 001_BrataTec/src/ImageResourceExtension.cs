@@ -14,9 +14,6 @@ namespace BrataTec
 
         public object ProvideValue(IServiceProvider serviceProvider)
         {
-            if (Source == null)
-                return null;
-
             return ImageSource.FromResource(Source, typeof(ImageResourceExtension).Assembly);
         }
     }

@@ -16,8 +16,6 @@ namespace BrataTec
 
         int credits;
 
-        bool busyPurchasing;
-
         public ShopPage(string productId, int credits)
         {
             InitializeComponent();
@@ -34,13 +32,8 @@ namespace BrataTec
         /// </summary>
         async void Buy_Clicked(object sender, EventArgs e)
         {
-            if (busyPurchasing == true)
-            {
-                return;
-            }
             try
             {
-                busyPurchasing = true;
                 buyButton.IsEnabled = false;
                 await CrossInAppBilling.Current.ConnectAsync();
                 var purchase = await CrossInAppBilling.Current.PurchaseAsync(productId, ItemType.InAppPurchase, "payload:" + CurrentUser.User.AuthID);
@@ -84,7 +77,6 @@ namespace BrataTec
                 //dispose of the billing service
                 await CrossInAppBilling.Current.DisconnectAsync();
                 CrossInAppBilling.Dispose();
-                busyPurchasing = false;
                 buyButton.IsEnabled = true;
             }
         }

@@ -275,7 +275,7 @@ namespace DroidHost
                 case DatePicker datePicker: return datePicker.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                 case Image image: return SourceName(image.Source);
                 case ImageButton imageButton: return SourceName(imageButton.Source);
-                default: return (Platform.GetRenderer(element)?.View as Android.Widget.TextView)?.Text;
+                default: return null;
             }
         }
 
@@ -309,9 +309,14 @@ namespace DroidHost
             return found;
         }
 
-        /// <summary>False (and says so) when the element or an element it is in is disabled.</summary>
-        bool Enabled(Element element, string target)
+        /// <summary>False (and says so) when the element was not found, or it or an element it is in is disabled.</summary>
+        bool Usable(Element element, string target)
         {
+            if (element == null)
+            {
+                Print("NOT FOUND " + target);
+                return false;
+            }
             for (var e = element; e != null; e = e.Parent)
                 if ((e as VisualElement)?.IsEnabled == false || (e as Cell)?.IsEnabled == false)
                 {
@@ -324,9 +329,7 @@ namespace DroidHost
         void Input<T>(string target, Action<T> set) where T : VisualElement
         {
             var element = (T)Find(target, e => e is T).element;
-            if (element == null)
-                Print("NOT FOUND " + target);
-            else if (Enabled(element, target))
+            if (Usable(element, target))
                 set(element);
         }
 
@@ -338,12 +341,7 @@ namespace DroidHost
         void Tap(string target)
         {
             var (element, span) = Find(target);
-            if (element == null)
-            {
-                Print("NOT FOUND " + target);
-                return;
-            }
-            if (!Enabled(element, target))
+            if (!Usable(element, target))
                 return;
             var spanTaps = span?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
             if (spanTaps?.Count > 0)
@@ -351,10 +349,7 @@ namespace DroidHost
                 spanTaps.ForEach(t => t.SendTapped((View)element));
                 return;
             }
-            var ancestors = new List<Element>();
-            for (Element e = element; e != null; e = e.Parent)
-                ancestors.Add(e);
-            foreach (var e in ancestors.Concat(Visible(element, null).Select(s => s.element).Reverse()))
+            foreach (var e in Reach(element))
             {
                 if (e is VisualElement visual && Platform.GetRenderer(visual)?.View is Android.Views.View native)
                 {
@@ -385,6 +380,15 @@ namespace DroidHost
             }
         }
 
+        /// <summary>Where a finger on the element acts: it and the elements it is in, then the elements inside it, topmost first.</summary>
+        static IEnumerable<Element> Reach(VisualElement element)
+        {
+            var ancestors = new List<Element>();
+            for (Element e = element; e != null; e = e.Parent)
+                ancestors.Add(e);
+            return ancestors.Concat(Visible(element, null).Select(s => s.element).Reverse());
+        }
+
         /// <summary>The handlers of an event named Touched on the element (the app's TouchLayout).</summary>
         static Delegate Touched(Element element)
         {
@@ -401,17 +405,9 @@ namespace DroidHost
         void Swipe(string target, SwipeDirection direction)
         {
             var element = Find(target).element;
-            if (element == null)
-            {
-                Print("NOT FOUND " + target);
+            if (!Usable(element, target))
                 return;
-            }
-            if (!Enabled(element, target))
-                return;
-            var ancestors = new List<Element>();
-            for (Element e = element; e != null; e = e.Parent)
-                ancestors.Add(e);
-            var view = ancestors.Concat(Visible(element, null).Select(s => s.element).Reverse()).OfType<View>()
+            var view = Reach(element).OfType<View>()
                 .FirstOrDefault(v => v.GestureRecognizers.Any(g => g is SwipeGestureRecognizer || g is PanGestureRecognizer));
             if (view == null)
             {

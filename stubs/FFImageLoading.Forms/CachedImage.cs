@@ -10,44 +10,15 @@ namespace FFImageLoading.Forms
 {
     public class CachedImage : Image
     {
-        public static readonly BindableProperty DownsampleWidthProperty =
-            BindableProperty.Create(nameof(DownsampleWidth), typeof(double), typeof(CachedImage), 0d);
-
-        public static readonly BindableProperty LoadingPlaceholderProperty =
-            BindableProperty.Create(nameof(LoadingPlaceholder), typeof(ImageSource), typeof(CachedImage));
-
-        public static readonly BindableProperty LoadingPriorityProperty =
-            BindableProperty.Create(nameof(LoadingPriority), typeof(int), typeof(CachedImage), 0);
-
-        public static readonly BindableProperty TransformationsProperty =
-            BindableProperty.Create(nameof(Transformations), typeof(List<ITransformation>), typeof(CachedImage),
-                defaultValueCreator: b => new List<ITransformation>());
-
         public event EventHandler<CachedImageEvents.FinishEventArgs> Finish;
 
-        public double DownsampleWidth
-        {
-            get => (double)GetValue(DownsampleWidthProperty);
-            set => SetValue(DownsampleWidthProperty, value);
-        }
+        public double DownsampleWidth { get; set; }
 
-        public ImageSource LoadingPlaceholder
-        {
-            get => (ImageSource)GetValue(LoadingPlaceholderProperty);
-            set => SetValue(LoadingPlaceholderProperty, value);
-        }
+        public ImageSource LoadingPlaceholder { get; set; }
 
-        public int LoadingPriority
-        {
-            get => (int)GetValue(LoadingPriorityProperty);
-            set => SetValue(LoadingPriorityProperty, value);
-        }
+        public int LoadingPriority { get; set; }
 
-        public List<ITransformation> Transformations
-        {
-            get => (List<ITransformation>)GetValue(TransformationsProperty);
-            set => SetValue(TransformationsProperty, value);
-        }
+        public List<ITransformation> Transformations { get; } = new List<ITransformation>();
 
         protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {

@@ -21,13 +21,10 @@ namespace Crashlytics
 {
     public class Crashlytics : global::Fabric.Kit
     {
-        static bool handling;
-
         public static void HandleManagedExceptions(bool handle)
         {
-            if (!handle || handling)
+            if (!handle)
                 return;
-            handling = true;
             AppDomain.CurrentDomain.UnhandledException += (s, e) => Console.Error.WriteLine("Crashlytics: unhandled exception: " + e.ExceptionObject);
         }
     }

@@ -36,18 +36,12 @@ namespace Firebase
 
     public class FirebaseOptions : Java.Lang.Object
     {
-        public string ApplicationId { get; private set; }
-        public string ApiKey { get; private set; }
-        public string DatabaseUrl { get; private set; }
-
         public class Builder : Java.Lang.Object
         {
-            readonly FirebaseOptions options = new FirebaseOptions();
-
-            public Builder SetApplicationId(string applicationId) { options.ApplicationId = applicationId; return this; }
-            public Builder SetApiKey(string apiKey) { options.ApiKey = apiKey; return this; }
-            public Builder SetDatabaseUrl(string databaseUrl) { options.DatabaseUrl = databaseUrl; return this; }
-            public FirebaseOptions Build() => options;
+            public Builder SetApplicationId(string applicationId) => this;
+            public Builder SetApiKey(string apiKey) => this;
+            public Builder SetDatabaseUrl(string databaseUrl) => this;
+            public FirebaseOptions Build() => new FirebaseOptions();
         }
     }
 }

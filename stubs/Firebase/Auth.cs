@@ -4,7 +4,6 @@
 // "passwordResets", the codes of the reset mails sent, code -> e-mail). The Facebook access
 // token is the one the Xamarin.Facebook stand-in hands out: Base64 of UTF-8 "id;name;email".
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -36,12 +35,6 @@ namespace Firebase.Auth
                     return uid != null && Accounts[uid] is JObject a ? new FirebaseUser(uid, (string)a["email"]) : null;
                 }
             }
-        }
-
-        /// <summary>The reset mails sent and not used yet: code -> e-mail. (Stand-in only: the mailbox.)</summary>
-        public IReadOnlyDictionary<string, string> PasswordResetCodes
-        {
-            get { lock (Store.Lock) return Resets.Properties().ToDictionary(p => p.Name, p => (string)p.Value); }
         }
 
         public async System.Threading.Tasks.Task<IAuthResult> CreateUserWithEmailAndPasswordAsync(string email, string password)
@@ -148,19 +141,16 @@ namespace Firebase.Auth
         {
             Store.Data["currentUser"] = uid;
             Store.Save();
-            return new AuthResult(new FirebaseUser(uid, (string)Accounts[uid]["email"]));
+            return new AuthResult();
         }
     }
 
     public interface IAuthResult
     {
-        FirebaseUser User { get; }
     }
 
     class AuthResult : Java.Lang.Object, IAuthResult
     {
-        public AuthResult(FirebaseUser user) { User = user; }
-        public FirebaseUser User { get; }
     }
 
     public class FirebaseUser : Java.Lang.Object

@@ -31,7 +31,6 @@ namespace Plugin.InAppBilling
                 return null;
             var purchase = new InAppBillingPurchase
             {
-                Id = "GPA." + Guid.NewGuid().ToString("N"),
                 ProductId = productId,
                 PurchaseToken = Guid.NewGuid().ToString("N"),
                 State = PurchaseState.Purchased

@@ -57,12 +57,11 @@ namespace Xamarin.Facebook
 
     public class Profile : Java.Lang.Object
     {
-        internal Profile(string id, string name) { Id = id; Name = name; }
+        internal Profile(string id) { Id = id; }
 
         public static Profile CurrentProfile { get; internal set; }
 
         public string Id { get; }
-        public string Name { get; }
 
         public Android.Net.Uri GetProfilePictureUri(int width, int height) =>
             Android.Net.Uri.Parse($"https://graph.facebook.com/{Id}/picture?height={height}&width={width}");
@@ -151,7 +150,7 @@ namespace Xamarin.Facebook.Login
                 return true;
             }
             var token = new AccessToken(Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Join(";", account))), account[0]);
-            Profile.CurrentProfile = new Profile(account[0], account[1]);
+            Profile.CurrentProfile = new Profile(account[0]);
             callback.OnSuccess(new LoginResult(token));
             return true;
         }
@@ -168,11 +167,9 @@ namespace Xamarin.Facebook.Login.Widget
             Click += (s, e) => LoginManager.Instance.LogIn(Activity.Current);
         }
 
-        string[] readPermissions;
-
         public LoginBehavior LoginBehavior { get; set; }
 
-        public void SetReadPermissions(params string[] permissions) => readPermissions = permissions;
+        public void SetReadPermissions(params string[] permissions) { }
 
         public void RegisterCallback(ICallbackManager callbackManager, IFacebookCallback callback) =>
             ((CallbackManagerImpl)callbackManager).Callbacks[LoginManager.RequestCode] = (resultCode, data) => LoginManager.Instance.OnActivityResult(resultCode, data, callback);

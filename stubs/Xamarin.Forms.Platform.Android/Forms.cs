@@ -22,7 +22,6 @@ namespace Xamarin.Forms
             DependencyService.Register<IDeserializer, Deserializer>();
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
 
-            MessagingCenter.Unsubscribe<Page, AlertArguments>(alerts, Page.AlertSignalName);
             MessagingCenter.Subscribe<Page, AlertArguments>(alerts, Page.AlertSignalName, (page, alert) =>
             {
                 var buttons = string.Join("/", new[] { alert.Accept, alert.Cancel }.Where(b => b != null));

@@ -38,9 +38,6 @@ namespace Xamarin.Forms.Platform.Android
             registered = AppDomain.CurrentDomain.GetAssemblies()
                 .SelectMany(a => a.GetCustomAttributes<ExportRendererAttribute>())
                 .ToDictionary(a => a.ElementType, a => a.RendererType);
-            lock (renderers)
-                renderers.Keys.ToList().ForEach(Detach);
-            mainPage = shown = null;
 
             Application.Current = application;
             application.DescendantAdded += (s, e) => Attach(e.Element);

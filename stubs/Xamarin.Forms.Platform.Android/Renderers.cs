@@ -24,8 +24,6 @@ namespace Xamarin.Forms.Platform.Android
 {
     public interface IVisualElementRenderer : IDisposable
     {
-        VisualElement Element { get; }
-
         /// <summary>The native view that a finger on the element touches.</summary>
         global::Android.Views.View View { get; }
 
@@ -34,13 +32,11 @@ namespace Xamarin.Forms.Platform.Android
 
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
     {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
+        public ElementChangedEventArgs(TElement newElement)
         {
-            OldElement = oldElement;
             NewElement = newElement;
         }
 
-        public TElement OldElement { get; }
         public TElement NewElement { get; }
     }
 
@@ -54,14 +50,12 @@ namespace Xamarin.Forms.Platform.Android
         public TView Element { get; private set; }
         public TNativeView Control { get; private set; }
 
-        VisualElement IVisualElementRenderer.Element => Element;
         global::Android.Views.View IVisualElementRenderer.View => Control;
 
         public void SetElement(VisualElement element)
         {
-            var oldElement = Element;
             Element = (TView)element;
-            OnElementChanged(new ElementChangedEventArgs<TView>(oldElement, Element));
+            OnElementChanged(new ElementChangedEventArgs<TView>(Element));
         }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TView> e)

@@ -88,14 +88,14 @@ namespace BrataTec.Helpers
             _firebaseService.getWhoIVoted(Constant.BoughtChat, userId, (list) => { WhoIBoughtChatList = list; ready?.Invoke(list); });
         }
 
-        public void DownloadWhoBoughtMeChatList(Action<Hashtable> ready = null)
+        public void DownloadWhoBoughtMeChatList()
         {
-            _firebaseService.getWhoVotedMe(Constant.BoughtChat, userId, (list) => { WhoBoughtMeChatList = list; ready?.Invoke(list); });
+            _firebaseService.getWhoVotedMe(Constant.BoughtChat, userId, (list) => { WhoBoughtMeChatList = list; });
         }
 
-        public void DownloadGiftList(Action<Hashtable> ready = null)
+        public void DownloadGiftList()
         {
-            _firebaseService.getUsersGifts(userId, (list) => { WhoSendMeGiftList = list; ready?.Invoke(list); });
+            _firebaseService.getUsersGifts(userId, (list) => { WhoSendMeGiftList = list; });
         }
 
         /// <summary>

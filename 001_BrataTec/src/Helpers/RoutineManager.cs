@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -176,17 +177,7 @@ namespace BrataTec.Helpers
         /// </summary>
         public string BuyChat(string userId)
         {
-            var me = CurrentUser.User;
-            if (me.GetCredits < 10000)
-            {
-                return "You need to have 10000 Credits";
-            }
-            var error = me.addCredits(-10000, _firebaseService) ?? _firebaseService.saveVote(new VoteObject(Constant.BoughtChat, userId, me.AuthID));
-            if (error == null)
-            {
-                ListsManager.Instance.WhoIBoughtChatList[userId] = UnixTimeStamp();
-            }
-            return error;
+            return buy(userId, 10000, Constant.BoughtChat, ListsManager.Instance.WhoIBoughtChatList);
         }
 
         /// <summary>
@@ -195,17 +186,26 @@ namespace BrataTec.Helpers
         /// </summary>
         public bool BuyUser(string userId)
         {
+            return buy(userId, 1000, Constant.Bought, ListsManager.Instance.WhoIBoughtList) == null;
+        }
+
+        /// <summary>
+        /// Takes price credits and stores the mark vote for userId, which then enters list. Returns
+        /// null on success, else the message to show.
+        /// </summary>
+        string buy(string userId, int price, string mark, Hashtable list)
+        {
             var me = CurrentUser.User;
-            if (me.GetCredits < 1000)
+            if (me.GetCredits < price)
             {
-                return false;
+                return "You need to have " + price + " Credits";
             }
-            if (me.addCredits(-1000, _firebaseService) != null || _firebaseService.saveVote(new VoteObject(Constant.Bought, userId, me.AuthID)) != null)
+            var error = me.addCredits(-price, _firebaseService) ?? _firebaseService.saveVote(new VoteObject(mark, userId, me.AuthID));
+            if (error == null)
             {
-                return false;
+                list[userId] = UnixTimeStamp();
             }
-            ListsManager.Instance.WhoIBoughtList[userId] = UnixTimeStamp();
-            return true;
+            return error;
         }
 
         public void NotifyAboutGifts(string receiverId)

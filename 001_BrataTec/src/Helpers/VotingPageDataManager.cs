@@ -43,12 +43,7 @@ namespace BrataTec.Helpers
         {
             var me = CurrentUser.User;
             var shownId = queue != null && queue.Count > 0 ? queue[currentIndex % queue.Count].AuthID : null;
-            var users = ProtoUserObject.GetAllProtoUserObjects().Select(p =>
-            {
-                var user = new UserObject();
-                user.initWithProtoObject(p);
-                return user;
-            });
+            var users = ProtoUserObject.GetAllProtoUserObjects().Select(p => new UserObject().initWithProtoObject(p));
             var list = users.Where(u => me == null || (u.AuthID != me.AuthID && u.Gender == me.VoteGender))
                 .OrderBy(u => showed.Contains(u.AuthID)).ToList();
             currentIndex = Math.Max(list.FindIndex(u => u.AuthID == shownId), 0);

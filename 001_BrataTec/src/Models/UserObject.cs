@@ -34,14 +34,15 @@ namespace BrataTec
         public string RegTimestamp;
 
         /// <summary>
-        /// Copies each field from the ProtoUserObject property of the same name.
+        /// Copies each field from the ProtoUserObject property of the same name; returns this user.
         /// </summary>
-        public void initWithProtoObject(ProtoUserObject proto)
+        public UserObject initWithProtoObject(ProtoUserObject proto)
         {
             foreach (var f in GetType().GetFields())
             {
                 f.SetValue(this, typeof(ProtoUserObject).GetProperty(f.Name).GetValue(proto));
             }
+            return this;
         }
 
         /// <summary>
@@ -50,13 +51,7 @@ namespace BrataTec
         public static UserObject GetUserObjectByAuthId(string uid)
         {
             var proto = ProtoUserObject.GetProtoUserObjectByAuthId(uid);
-            if (proto == null)
-            {
-                return null;
-            }
-            var user = new UserObject();
-            user.initWithProtoObject(proto);
-            return user;
+            return proto == null ? null : new UserObject().initWithProtoObject(proto);
         }
 
         /// <summary>

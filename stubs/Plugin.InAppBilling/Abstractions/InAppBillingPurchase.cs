@@ -7,7 +7,6 @@ namespace Plugin.InAppBilling.Abstractions
 
     public class InAppBillingPurchase
     {
-        public string Id { get; set; }
         public string ProductId { get; set; }
         public string PurchaseToken { get; set; }
         public PurchaseState State { get; set; }

@@ -8,7 +8,7 @@ using Android.OS;
 
 namespace Android.App
 {
-    public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+    public enum Result { Canceled = 0, Ok = -1 }
 
     public class Activity : Context
     {
@@ -52,12 +52,10 @@ namespace Android.App
 
     public class Application : Context
     {
-        /// <summary>The application context: the launched activity once there is one.</summary>
-        public static Context Context => (Context)Activity.Current ?? Instance;
+        /// <summary>The application context: the launched activity.</summary>
+        public static Context Context => Activity.Current;
 
         /// <summary>The main thread's context; the host's main loop installs it.</summary>
         public static SynchronizationContext SynchronizationContext { get; set; }
-
-        static readonly Application Instance = new Application();
     }
 }

@@ -13,17 +13,11 @@ namespace Android.Views
 
         public Context Context { get; }
         public Android.Graphics.Drawables.Drawable Background { get; set; }
-        public int PaddingLeft { get; private set; }
-        public int PaddingTop { get; private set; }
-        public int PaddingRight { get; private set; }
-        public int PaddingBottom { get; private set; }
-        public bool Enabled { get; set; } = true;
 
         public event EventHandler Click;
 
         public void SetPadding(int left, int top, int right, int bottom)
         {
-            PaddingLeft = left; PaddingTop = top; PaddingRight = right; PaddingBottom = bottom;
         }
 
         public void SetOnTouchListener(IOnTouchListener listener) => touchListener = listener;
@@ -32,7 +26,7 @@ namespace Android.Views
         {
             if (touchListener != null && touchListener.OnTouch(this, e))
                 return true;
-            if (Enabled && e.Action == MotionEventActions.Up)
+            if (e.Action == MotionEventActions.Up)
                 PerformClick();
             return true;
         }
@@ -61,7 +55,7 @@ namespace Android.Views
         public ViewGroup(Context context) : base(context) { }
     }
 
-    public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3 }
+    public enum MotionEventActions { Down = 0, Up = 1 }
 
     public class MotionEvent : Java.Lang.Object
     {
@@ -75,7 +69,6 @@ namespace Android.Widget
     public class TextView : Android.Views.View
     {
         public TextView(Context context) : base(context) { }
-        public string Text { get; set; }
     }
 
     public class EditText : TextView
@@ -93,9 +86,7 @@ namespace Android.Graphics
 {
     public struct Color
     {
-        public Color(int argb) { ToArgb = argb; }
-        public int ToArgb { get; }
-        public static Color Transparent => new Color(0);
+        public static Color Transparent => default;
     }
 }
 
@@ -107,7 +98,6 @@ namespace Android.Graphics.Drawables
 
     public class ColorDrawable : Drawable
     {
-        public ColorDrawable(Android.Graphics.Color color) { Color = color; }
-        public Android.Graphics.Color Color { get; }
+        public ColorDrawable(Android.Graphics.Color color) { }
     }
 }

@@ -4,25 +4,14 @@ namespace Java.Lang
 {
     public class Object : System.IDisposable
     {
-        public bool IsDisposed { get; private set; }
-
-        public void Dispose()
-        {
-            if (IsDisposed)
-                return;
-            Dispose(true);
-            IsDisposed = true;
-        }
+        public void Dispose() => Dispose(true);
 
         protected virtual void Dispose(bool disposing)
         {
         }
 
         public static implicit operator Object(string value) => value == null ? null : new String(value);
-        public static implicit operator Object(bool value) => new Boxed(value);
         public static implicit operator Object(int value) => new Boxed(value);
-        public static implicit operator Object(long value) => new Boxed(value);
-        public static implicit operator Object(double value) => new Boxed(value);
     }
 
     /// <summary>A .NET value seen from Java: ToString gives the value's text.</summary>
@@ -31,8 +20,6 @@ namespace Java.Lang
         public object Value { get; }
         public Boxed(object value) { Value = value; }
         public override string ToString() => Value is bool b ? (b ? "true" : "false") : System.Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
-        public override bool Equals(object obj) => obj is Boxed b && Equals(Value, b.Value);
-        public override int GetHashCode() => Value?.GetHashCode() ?? 0;
     }
 
     public sealed class String : Object

@@ -4,10 +4,10 @@ using System;
 
 namespace Android.Content.PM
 {
-    public enum Permission { Denied = -1, Granted = 0 }
+    public enum Permission { }
 
     [Flags]
     public enum ConfigChanges { Orientation = 0x80, ScreenSize = 0x400 }
 
-    public enum ScreenOrientation { Unspecified = -1, Portrait = 1 }
+    public enum ScreenOrientation { Portrait = 1 }
 }

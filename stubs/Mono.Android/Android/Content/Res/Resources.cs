@@ -38,8 +38,8 @@ namespace Android.Util
     /// <summary>A 1080 x 1920 phone at density 3.</summary>
     public class DisplayMetrics : Java.Lang.Object
     {
-        public int WidthPixels { get; set; } = 1080;
-        public int HeightPixels { get; set; } = 1920;
-        public float Density { get; set; } = 3f;
+        public int WidthPixels { get; } = 1080;
+        public int HeightPixels { get; } = 1920;
+        public float Density { get; } = 3f;
     }
 }
