@@ -99,7 +99,8 @@ namespace BrataTec
                 return y.unixtime.CompareTo(x.unixtime);
             });
 
-            MatchesView.setTheList(listuser);
+            // A voter the user cache doesn't hold yet is left out, as MyMatchPage does.
+            MatchesView.setTheList(listuser.FindAll(u => u.User != null));
         }
 
         void boost_YourProfile(object sender, EventArgs e)

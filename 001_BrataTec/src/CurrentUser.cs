@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using BrataTec.Helpers;
 using Xamarin.Forms;
 
@@ -71,7 +72,8 @@ namespace BrataTec
         /// <summary>
         /// Reads the profile from Firestore and the flags ChatBadge and NotificationsEnabled from
         /// Users/id in the realtime database; the result becomes User unless another user was set
-        /// meanwhile. Then ready runs.
+        /// meanwhile. Then ready runs. It waits for the profile changes under way
+        /// (UserObject.update), so it reads what they saved.
         /// </summary>
         public void RefreshUserData(Action ready = null)
         {
@@ -81,21 +83,30 @@ namespace BrataTec
             {
                 return;
             }
-            FirebaseServices.getUser(id, (user) =>
+            Task.Run(async () =>
             {
-                FirebaseServices.readAnySingleProperty("Users/" + id + "/ChatBadge", (badge) =>
+                await UserObject.Reading.WaitAsync();
+                var error = FirebaseServices.getUser(id, (user) =>
                 {
-                    FirebaseServices.readAnySingleProperty("Users/" + id + "/NotificationsEnabled", (notifications) =>
+                    FirebaseServices.readAnySingleProperty("Users/" + id + "/ChatBadge", (badge) =>
                     {
-                        if (_user == before && id == loadedId)
+                        FirebaseServices.readAnySingleProperty("Users/" + id + "/NotificationsEnabled", (notifications) =>
                         {
-                            user.ChatBadge = badge;
-                            user.NotificationsEnabled = notifications;
-                            _user = user;
-                        }
-                        ready?.Invoke();
+                            if (_user == before && id == loadedId)
+                            {
+                                user.ChatBadge = badge;
+                                user.NotificationsEnabled = notifications;
+                                _user = user;
+                            }
+                            UserObject.Reading.Release();
+                            ready?.Invoke();
+                        });
                     });
                 });
+                if (error != null)
+                {
+                    UserObject.Reading.Release();
+                }
             });
         }
 

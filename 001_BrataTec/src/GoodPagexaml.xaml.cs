@@ -98,7 +98,8 @@ namespace BrataTec {
             // Sorts by descending unixtime so the newest votes come first; entries with a time of
             // 0 end up last.
             listuser.Sort((x, y) => y.unixtime.CompareTo(x.unixtime));
-            MatchesView.setTheList(listuser);
+            // A voter the user cache doesn't hold yet is left out, as MyMatchPage does.
+            MatchesView.setTheList(listuser.FindAll(u => u.User != null));
         }
 
         void boost_YourProfile(object sender, System.EventArgs e) {

@@ -154,7 +154,7 @@ namespace BrataTec
             }
             else
             {
-                if (genderPicker.SelectedIndex < 0 && CurrentUser.User.getImageURL.Equals(null))
+                if (genderPicker.SelectedIndex < 0)
                 {
                     DisplayAlert("Error", "Please, select gender and check that the birthday field is allright", "OK");
                     return;

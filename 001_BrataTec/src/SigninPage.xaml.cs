@@ -39,14 +39,9 @@ namespace BrataTec
             {
                 ProtoUserObject protoUserObject = ProtoUserObject.GetProtoUserObjectByAuthId(_firebaseService.GetUserId());
                 CurrentUser.Instance.Refresh();
-                CurrentUser.Instance.RefreshUserData();
-                // A user the local cache doesn't hold yet (signed up on another phone) comes from
-                // the server.
-                while (CurrentUser.User == null)
-                {
-                    await Task.Delay(100);
-                }
-
+                // The profile opens once the server's copy of the user is in (the cache may lack
+                // the user or hold old figures).
+                CurrentUser.Instance.RefreshUserData(() =>
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     // Replacing MainPage instead of pushing leaves no back stack to this page.
@@ -56,7 +51,7 @@ namespace BrataTec
                         BarTextColor = Color.White
                     };
                     action?.Invoke();
-                });
+                }));
             }
             else
             {

@@ -103,7 +103,8 @@ namespace BrataTec
             listuser.Sort((x, y) => y.unixtime.CompareTo(x.unixtime));
 
             //bind the list to the flowlistview an display it
-            MatchesView.setTheList(listuser);
+            // A voter the user cache doesn't hold yet is left out, as MyMatchPage does.
+            MatchesView.setTheList(listuser.FindAll(u => u.User != null));
 
         }
 

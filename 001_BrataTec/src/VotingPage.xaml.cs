@@ -196,6 +196,8 @@ namespace BrataTec
                 else
                 {
                     chatRequestUser = null;
+                    chatIconButton.IsVisible = true;
+                    chatIconButton.IsEnabled = true;
                 }
             }
             
@@ -293,6 +295,10 @@ namespace BrataTec
 
         async void More_Clicked(System.Object sender, System.EventArgs e)
         {
+            if (!RoutineManager.Instance.ifLoggedIn())
+            {
+                return;
+            }
             // Disabled during the bounce so repeated taps do not build several profile pages.
             more.IsEnabled = false;
             try
@@ -312,6 +318,10 @@ namespace BrataTec
 
         void Notifications_Clicked(System.Object sender, System.EventArgs e)
         {
+            if (!RoutineManager.Instance.ifLoggedIn())
+            {
+                return;
+            }
             notifications.IsEnabled = false;
             // The badge is cleared locally and remotely before navigation, so it stays off even if
             // the push fails.
@@ -369,6 +379,10 @@ namespace BrataTec
         }
         void Allchats_Clicked(object sender, EventArgs e)
         {
+            if (!RoutineManager.Instance.ifLoggedIn())
+            {
+                return;
+            }
             //lock the button to prevent race condition
             MessageBubble.IsVisible = false;
             // Opening chats clears the badge both in memory and in the stored user property.

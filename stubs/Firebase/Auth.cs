@@ -1,7 +1,7 @@
 // Stand-in for Firebase.Auth (Xamarin.Firebase.Auth): e-mail/password accounts and Facebook
 // credentials, kept in the stand-in's data (member "accounts", uid -> e-mail, password hash,
-// Facebook id; "currentUser", the signed-in uid, kept over restarts as on a phone; and
-// "passwordResets", the codes of the reset mails sent, code -> e-mail). The Facebook access
+// Facebook id; and "passwordResets", the codes of the reset mails sent, code -> e-mail). The
+// signed-in uid is the phone's own ("currentUser" of Store.Device), kept over restarts. The Facebook access
 // token is the one the Xamarin.Facebook stand-in hands out: Base64 of UTF-8 "id;name;email".
 using System;
 using System.Linq;
@@ -31,7 +31,7 @@ namespace Firebase.Auth
             {
                 lock (Store.Lock)
                 {
-                    var uid = (string)Store.Data["currentUser"];
+                    var uid = (string)Store.Device["currentUser"];
                     return uid != null && Accounts[uid] is JObject a ? new FirebaseUser(uid, (string)a["email"]) : null;
                 }
             }
@@ -122,8 +122,8 @@ namespace Firebase.Auth
         {
             lock (Store.Lock)
             {
-                Store.Data.Remove("currentUser");
-                Store.Save();
+                Store.Device.Remove("currentUser");
+                Store.SaveDevice();
             }
         }
 
@@ -139,8 +139,9 @@ namespace Firebase.Auth
 
         static AuthResult SignIn(string uid)
         {
-            Store.Data["currentUser"] = uid;
+            Store.Device["currentUser"] = uid;
             Store.Save();
+            Store.SaveDevice();
             return new AuthResult();
         }
     }

@@ -1,7 +1,7 @@
 // Stand-in for Firebase.Messaging and Firebase.Iid (Xamarin.Firebase.Messaging, .Iid): the
-// topics this device subscribed to (data member "topics"), the services that receive pushed
-// messages and refreshed tokens, and the instance id (data member "instanceId") whose tokens
-// the app stores.
+// tokens subscribed to each topic (server data member "topics", topic -> token -> true), the
+// services that receive pushed messages and refreshed tokens, and the phone's instance id
+// ("instanceId" of Store.Device) whose tokens the app stores.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,10 +17,14 @@ namespace Firebase.Messaging
 
         static JObject Topics => Store.Member("topics");
 
-        /// <summary>The topics this device receives. (Stand-in only: the server's view, which the device host checks.)</summary>
+        /// <summary>The topics this device's token receives. (Stand-in only: the server's view, which the device host checks.)</summary>
         public IReadOnlyCollection<string> SubscribedTopics
         {
-            get { lock (Store.Lock) return Topics.Properties().Select(p => p.Name).ToList(); }
+            get
+            {
+                var token = Iid.FirebaseInstanceId.Instance.Token;
+                lock (Store.Lock) return Topics.Properties().Where(p => p.Value[token] != null).Select(p => p.Name).ToList();
+            }
         }
 
         public void SubscribeToTopic(string topic) => SetTopic(topic, true);
@@ -31,12 +35,14 @@ namespace Firebase.Messaging
         {
             if (string.IsNullOrEmpty(topic))
                 throw new ArgumentException("Invalid topic name: " + topic);
+            var token = Iid.FirebaseInstanceId.Instance.Token;
             lock (Store.Lock)
             {
+                var tokens = Topics[topic] as JObject ?? (JObject)(Topics[topic] = new JObject());
                 if (subscribed)
-                    Topics[topic] = true;
+                    tokens[token] = true;
                 else
-                    Topics.Remove(topic);
+                    tokens.Remove(token);
                 Store.Save();
             }
         }
@@ -87,12 +93,12 @@ namespace Firebase.Iid
             {
                 lock (Store.Lock)
                 {
-                    if (Store.Data["instanceId"] == null)
+                    if (Store.Device["instanceId"] == null)
                     {
-                        Store.Data["instanceId"] = Store.RandomId(22);
-                        Store.Save();
+                        Store.Device["instanceId"] = Store.RandomId(22);
+                        Store.SaveDevice();
                     }
-                    return (string)Store.Data["instanceId"];
+                    return (string)Store.Device["instanceId"];
                 }
             }
         }
@@ -107,8 +113,8 @@ namespace Firebase.Iid
         {
             lock (Store.Lock)
             {
-                Store.Data.Remove("instanceId");
-                Store.Save();
+                Store.Device.Remove("instanceId");
+                Store.SaveDevice();
             }
         }
     }

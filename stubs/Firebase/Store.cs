@@ -1,8 +1,10 @@
 // Stand-in for the Firebase servers behind the SDK: one JSON document holding the realtime
 // database tree (member "database", Firebase's export form), the Firestore documents, the
-// accounts, the messaging topics and the instance id. It is loaded from the file named by
+// accounts and the tokens subscribed to each messaging topic. It is loaded from the file named by
 // FIREBASE_STUB_DATA at start and saved there on each change; without it, it lives in memory.
-// One lock guards it. Listener callbacks run on the main thread when the host installed
+// What the SDK keeps on the phone (the signed-in account, the instance id) is kept apart, in
+// firebase-device.json in the app's folder (MyDocuments), as the SDK keeps it in the app's
+// private storage. One lock guards both. Listener callbacks run on the main thread when the host installed
 // Application.SynchronizationContext, else inline.
 using System;
 using System.Linq;
@@ -15,6 +17,9 @@ namespace Firebase
         internal static readonly object Lock = new object();
         internal static readonly string File = Environment.GetEnvironmentVariable("FIREBASE_STUB_DATA");
         internal static readonly JObject Data = Load();
+        static readonly string DeviceFile = System.IO.Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create), "firebase-device.json");
+        internal static readonly JObject Device = System.IO.File.Exists(DeviceFile) ? JObject.Parse(System.IO.File.ReadAllText(DeviceFile)) : new JObject();
         static readonly Random random = new Random();
 
         static JObject Load()
@@ -42,6 +47,9 @@ namespace Firebase
             if (File != null)
                 System.IO.File.WriteAllText(File, Data.ToString());
         }
+
+        /// <summary>Callers hold the lock.</summary>
+        internal static void SaveDevice() => System.IO.File.WriteAllText(DeviceFile, Device.ToString());
 
         internal static void Post(Action callback)
         {

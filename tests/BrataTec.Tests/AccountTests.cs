@@ -79,13 +79,16 @@ namespace BrataTec.Tests
             var second = SecondPhone(first);
             second.Run(Phone.SignUp("Bob", "bob@example.com", false).Concat(Phone.LogOut).Concat(Phone.SignIn("ana@example.com")).Append("waitfor PAGE ProfilePage"));
             // Ana reached this phone's cache only through the start's copy of the users.
-            var restart = second.Run(new[] { "waitfor PAGE ProfilePage" }.Concat(Phone.LogOut));
+            var ana = second.UserId("ana@example.com");
+            var restart = second.Run("waitfor PAGE ProfilePage", $"push {ana} Chat|Hi");
             File.Copy(second.DataFile, first.DataFile, true);
             // Bob signed up on the second phone: the first phone's cache, filled this hour, lacks him.
-            var signIn = first.Run(new[] { "screen" }.Concat(Phone.SignIn("bob@example.com")).Append("waitfor PAGE ProfilePage"));
+            // Ana's sign-in and her topic stay on the second phone.
+            var signIn = first.Run(new[] { "screen", "waitfor Create New Account", $"push {ana} Chat|Hi" }.Concat(Phone.SignIn("bob@example.com")).Append("waitfor PAGE ProfilePage"));
 
             Assert.Matches(@"(?s)^(.(?!PAGE LoginPage))*PAGE ProfilePage[^\n]*\n[^\n]*\n  userNameLabel: Ana\n", restart);
-            Assert.Matches(@"(?s)^(.(?!PAGE ProfilePage))*PAGE LoginPage.*PAGE ProfilePage[^\n]*\n[^\n]*\n  userNameLabel: Bob\n", signIn);
+            Assert.DoesNotContain("PUSH not delivered", restart);
+            Assert.Matches(@"(?s)^(.(?!PAGE ProfilePage))*PAGE LoginPage.*PUSH not delivered.*PAGE ProfilePage[^\n]*\n[^\n]*\n  userNameLabel: Bob\n", signIn);
         }
     }
 }

@@ -34,8 +34,11 @@ namespace BrataTec.Tests
             // Short of credits: No leaves all as it was; Yes offers the credits shop, which ends unpaid.
             var short_ = Run(phone, GiftTests.TwoUsers().Concat(GiftTests.Voting("Ana")).Concat(new[]
             {
-                "answer no", "tap chatIconButton", "tap chatIconButton", "waitfor PAGE ShopPage", "tap buyButton"
+                "answer no", "tap chatIconButton", "tap chatIconButton", "waitfor PAGE ShopPage", "tap buyButton",
+                "back", "waitfor PAGE VotingPage", "answer no", "tap chatIconButton"
             }));
+            // Back from the shop, the dropped request gives the chat icon back.
+            Assert.Equal(3, short_.Split("Open the chat with this person for 10000 credits?").Length - 1);
             Assert.Matches(@"ALERT : Open the chat with this person for 10000 credits\? \[Yes/No\]\nPAGE VotingPage(.*\n)*"
                 + @"ALERT : Open the chat with this person for 10000 credits\? \[Yes/No\]\nALERT Sorry: You need to have 10000 Credits \[OK\]\n"
                 + @"PAGE ShopPage ""Shop""\n(.*\n)*  creditsLabel: 10,000 CREDITS\n(.*\n)*ALERT Not purchased: Please try again", short_);

@@ -14,8 +14,10 @@ namespace BrataTec.Tests
         {
             var phone = new Phone();
             phone.Settings["FACEBOOK_STUB_ACCOUNT"] = "1001;Bea Fb;bea@example.com";
-            // Quits at the form: signed in, with no profile yet.
-            var form = phone.Run("waitfor Create New Account", "tap fbLoginButton", "waitfor genderPicker");
+            // Quits at the form: signed in, with no profile yet (Done without a gender saves nothing).
+            var form = phone.Run("waitfor Create New Account", "tap fbLoginButton", "waitfor genderPicker", "tap Done");
+            Assert.Contains("ALERT Error: Please, select gender and check that the birthday field is allright", form);
+            Assert.DoesNotContain("Bea Fb", phone.Firebase.ToString());
             var screen = phone.Run(new[]
             {
                 "waitfor Create New Account", "tap fbLoginButton", "waitfor genderPicker", "pick genderPicker 1", "tap Done", "waitfor PAGE ProfilePage"

@@ -66,9 +66,12 @@ namespace BrataTec.Tests
             var phone = Voters.Copy();
             var screen = phone.Run("waitfor Create New Account", "tap Play as a guest", "wait 1.5",
                 "answer no", "tap goodButton", "answer no", "tap chatIconButton", "answer no", "tap giftIconButton",
+                "answer no", "tap topten", "answer no", "tap notifications", "answer no", "tap more",
                 "answer no", "swipe userImage right", "wait 1.5", "swipe userImage left", "wait 1.5", "screen");
 
-            Assert.Equal(4, Regex.Matches(screen, "ALERT Sign in: Sign in or create an account to vote, chat and send gifts").Count);
+            Assert.Equal(7, Regex.Matches(screen, "ALERT Sign in: Sign in or create an account to vote, chat and send gifts").Count);
+            Assert.DoesNotContain("EXCEPTION", screen);
+            Assert.DoesNotMatch("PAGE (Profile|AllChats|Notification)Page", screen);
             var voting = Voters.Screens(screen).Where(s => s.StartsWith("PAGE VotingPage")).ToList();
             Assert.Equal(new[] { "Ana", "Bob", "Carl" }, voting.SelectMany(s => Regex.Matches(s, @"userNameLabel: (\w+)")).Select(m => m.Groups[1].Value).Distinct().OrderBy(n => n));
             Assert.NotEqual(Voters.TopCard(voting.First()), Voters.TopCard(voting.Last()));
@@ -100,6 +103,15 @@ namespace BrataTec.Tests
             Assert.Equal(new[] { "1080", "80" }, new[] { "Credits", "Points" }.Select(k => (string)phone.Profile(Voters.Ana)[k]));
             Assert.Matches(@"^PAGE ProfilePage(?s).*userNameLabel: Ana\n.*creditsLabel: Credits: 1080\n  pointsLabel: Points: 80\n", Voters.Screens(screen).Last());
             Assert.Equal("1000", (string)phone.Profile(Voters.Bob)["Credits"]);
+
+            // A phone whose cache is older than these votes: Ana's sign-in shows the server's
+            // figures, and Carl's vote adds to them, not to the cached ones.
+            var other = Voters.Copy();
+            File.Copy(phone.DataFile, other.DataFile, true);
+            var stale = other.Run(Phone.SignIn(Voters.Ana).Append("waitfor PAGE ProfilePage").Concat(Phone.LogOut)
+                .Concat(Voters.StartVoting(Voters.Carl)).Concat(Voters.Vote("goodButton")));
+            Assert.Matches(@"^PAGE ProfilePage(?s).*creditsLabel: Credits: 1080\n  pointsLabel: Points: 80\n", Voters.Screens(stale)[Phone.SignIn(Voters.Ana).Length + 1]);
+            Assert.Equal(new[] { "1090", "90" }, new[] { "Credits", "Points" }.Select(k => (string)other.Profile(Voters.Ana)[k]));
         }
 
         [Fact]

@@ -38,11 +38,21 @@ namespace BrataTec.Tests
             Assert.NotNull(phone.Database($"iVoted/{ana}/Bought/{bob}"));
 
             // With 1,000 credits (or fewer) the unlock is refused and the shop opens; Bob stays uncovered.
+            // Also a Good voter who signed up on another phone since this phone's cache was filled.
             var data = phone.Firebase;
             data["firestore"]["Votemee/main/Users/" + ana]["Credits"] = "1000";
+            data["database"]["Votes"][ana]["Good"]["newVoterOfAnotherPhone"] = (string)phone.Database($"Votes/{ana}/Good/{bob}");
             File.WriteAllText(phone.DataFile, data.ToString());
-            var again = phone.Run("waitfor PAGE ProfilePage", "tap whovotedme", "wait 1", "tap PERFECT", "wait 1", "tap 1000 Credits", "wait 1");
+            var again = phone.Run(new[] { "waitfor PAGE ProfilePage", "tap whovotedme", "wait 1", "tap PERFECT", "wait 1", "tap 1000 Credits", "wait 1",
+                "back", "back", "tap GOOD", "wait 1", "back", "back", "waitfor PAGE ProfilePage", "tap voting", "tap Start Voting!", "wait 1.5" }
+                .Concat(Voters.Vote("averageButton")).Concat(Voters.Vote("averageButton")).Concat(Voters.Leave)
+                .Concat(Phone.SignIn(Voters.Bob)).Concat(new[] { "waitfor PAGE ProfilePage", "tap whovotedme", "wait 1" }).ToArray());
+            var againScreens = Voters.Screens(again);
 
+            Assert.DoesNotContain("EXCEPTION", again);
+            Assert.Equal(new[] { "Carl", "Bob" }, Regex.Matches(againScreens[11], @"\| (\w+) \| , \| \d+ \|").Select(m => m.Groups[1].Value));
+            // Bob, voted only Average, has the status word the votes give.
+            Assert.Matches(@"username: People think that your photo is\n  status: average\n  lookingtxt: !\n(?s).*EverageNumber: 1\n", againScreens.Last());
             Assert.Contains("| Bob |", Voters.Screens(again)[5]);
             Assert.Matches(@"ALERT Sorry: You need to have 1000 Credits \[OK\]\n(?s).*PAGE ShopPage", again);
             Assert.DoesNotContain("Do you want to unlock", again);

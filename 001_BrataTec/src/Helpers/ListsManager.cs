@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading;
 using BrataTec.Models;
 
 namespace BrataTec.Helpers
@@ -110,14 +111,23 @@ namespace BrataTec.Helpers
         }
 
         /// <summary>
-        /// Every list of the signed-in user, and MyChatList kept current from now on.
+        /// Every list of the signed-in user, and MyChatList kept current from now on. Once the four
+        /// who-voted-me lists are in, the status word follows them.
         /// </summary>
         public void DownloadAll()
         {
-            DownloadPerfectList();
-            DownloadVerygoodList();
-            DownloadGoodList();
-            DownloadEverageList();
+            int voteLists = 4;
+            Action<Hashtable> voteListReady = (list) =>
+            {
+                if (Interlocked.Decrement(ref voteLists) == 0)
+                {
+                    StatusManager.Instance.Refresh();
+                }
+            };
+            DownloadPerfectList(voteListReady);
+            DownloadVerygoodList(voteListReady);
+            DownloadGoodList(voteListReady);
+            DownloadEverageList(voteListReady);
             DownloadiVote();
             DownloadBoughtList();
             DownloadBoughtChatList();

@@ -119,13 +119,11 @@ namespace BrataTec.Helpers
         }
 
         /// <summary>
-        /// True for a signed-in user with a photo. Otherwise false, and an alert offers a guest to sign
-        /// in, or a user without a photo to add one.
+        /// True for a signed-in user. Otherwise false, and an alert offers the guest to sign in.
         /// </summary>
-        public bool ifLoggedInAndCanVote()
+        public bool ifLoggedIn()
         {
-            var user = CurrentUser.User;
-            if (user == null)
+            if (CurrentUser.User == null)
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
@@ -136,6 +134,20 @@ namespace BrataTec.Helpers
                 });
                 return false;
             }
+            return true;
+        }
+
+        /// <summary>
+        /// True for a signed-in user with a photo. Otherwise false, and an alert offers a guest to sign
+        /// in, or a user without a photo to add one.
+        /// </summary>
+        public bool ifLoggedInAndCanVote()
+        {
+            if (!ifLoggedIn())
+            {
+                return false;
+            }
+            var user = CurrentUser.User;
             if (string.IsNullOrEmpty(user.ImageURL))
             {
                 Device.BeginInvokeOnMainThread(async () =>
@@ -328,8 +340,11 @@ namespace BrataTec.Helpers
                     {
                         return;
                     }
-                    me.Level = level.ToString();
-                    me.addCredits(10000 * (level - old), _firebaseService);
+                    me.update(_firebaseService, (user) =>
+                    {
+                        user.Level = level.ToString();
+                        user.Credits = (user.GetCredits + 10000 * (level - old)).ToString();
+                    });
                     for (int passed = old + 1; passed <= level; passed++)
                     {
                         Notify(id, "ChangeLevel", id, reached[passed - 2].Title, reached[passed - 2].Message);

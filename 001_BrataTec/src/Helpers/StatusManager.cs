@@ -30,9 +30,7 @@ namespace BrataTec.Helpers
             {
                 return;
             }
-            me.Bio = bio;
-            CurrentUser.FirebaseServices.saveUser(me);
-            me.saveLocally();
+            me.update(CurrentUser.FirebaseServices, (user) => user.Bio = bio);
             if (bio != "")
             {
                 RoutineManager.Instance.Notify(me.AuthID, "ChangeStatus", me.AuthID, "Your status changed", "People think that your photo is " + bio + "!");

@@ -1,5 +1,8 @@
 using System;
 using System.Globalization;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using BrataTec.Helpers;
 using BrataTec.Models;
 using SQLite;
@@ -97,24 +100,70 @@ namespace BrataTec
 
         /// <summary>
         /// A vote: the voted user gains value credits and value points, saved on the server and in
-        /// the cache. Returns the service's error, null on success.
+        /// the cache. Returns null: the change is under way.
         /// </summary>
         public string AddCreditsAndPoints(int value, IFirebaseServices firebaseService)
         {
-            Points = (GetPoints + value).ToString();
-            return addCredits(value, firebaseService);
+            return update(firebaseService, (user) =>
+            {
+                user.Points = (user.GetPoints + value).ToString();
+                user.Credits = (user.GetCredits + value).ToString();
+            });
         }
 
         /// <summary>
         /// Adds value credits (a negative value spends them) and saves the user on the server and in
-        /// the cache. Returns the service's error, null on success.
+        /// the cache. Returns null: the change is under way.
         /// </summary>
         public string addCredits(int value, IFirebaseServices firebaseService)
         {
-            Credits = (GetCredits + value).ToString();
-            var error = firebaseService.saveUser(this);
-            saveLocally();
-            return error;
+            return update(firebaseService, (user) => user.Credits = (user.GetCredits + value).ToString());
+        }
+
+        /// <summary>
+        /// One read of a profile into this phone (and its save) at a time, so none starts from a
+        /// copy that another is about to replace.
+        /// </summary>
+        internal static readonly SemaphoreSlim Reading = new SemaphoreSlim(1);
+
+        /// <summary>
+        /// Makes change on this copy at once, then on the profile as the server holds it now, and
+        /// saves that on the server and in the cache; this copy and, for the signed-in user,
+        /// CurrentUser.User take the saved values (but the flags read from the realtime database).
+        /// Fields that change leaves alone keep what others saved meanwhile.
+        /// </summary>
+        internal string update(IFirebaseServices firebaseService, Action<UserObject> change)
+        {
+            change(this);
+            Task.Run(async () =>
+            {
+                await Reading.WaitAsync();
+                var error = firebaseService.getUser(AuthID, (stored) =>
+                {
+                    try
+                    {
+                        change(stored);
+                        firebaseService.saveUser(stored);
+                        stored.saveLocally();
+                        foreach (var user in new[] { this, CurrentUser.User }.Where(u => u?.AuthID == AuthID))
+                        {
+                            foreach (var f in GetType().GetFields().Where(f => f.Name != nameof(ChatBadge) && f.Name != nameof(NotificationsEnabled)))
+                            {
+                                f.SetValue(user, f.GetValue(stored));
+                            }
+                        }
+                    }
+                    finally
+                    {
+                        Reading.Release();
+                    }
+                });
+                if (error != null)
+                {
+                    Reading.Release();
+                }
+            });
+            return null;
         }
 
         /// <summary>
