@@ -1,6 +1,7 @@
 // Chats (JOBS.md 13) and push messages (18), on the device host with users made through the app.
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using Xunit.Abstractions;
@@ -37,7 +38,9 @@ namespace BrataTec.Tests
                 "answer no", "tap chatIconButton", "tap chatIconButton", "waitfor PAGE ShopPage", "tap buyButton",
                 "back", "waitfor PAGE VotingPage", "answer no", "tap chatIconButton"
             }));
-            // Back from the shop, the dropped request gives the chat icon back.
+            // Back from the shop, the dropped request gives the chat icon back to the top card (both cards show one).
+            var backFromShop = Voters.Screens(short_).SkipWhile(s => !s.StartsWith("PAGE ShopPage")).First(s => s.StartsWith("PAGE VotingPage"));
+            Assert.Equal(2, Regex.Matches(backFromShop, "chatIconButton:").Count);
             Assert.Equal(3, short_.Split("Open the chat with this person for 10000 credits?").Length - 1);
             Assert.Matches(@"ALERT : Open the chat with this person for 10000 credits\? \[Yes/No\]\nPAGE VotingPage(.*\n)*"
                 + @"ALERT : Open the chat with this person for 10000 credits\? \[Yes/No\]\nALERT Sorry: You need to have 10000 Credits \[OK\]\n"
