@@ -53,7 +53,7 @@ namespace BrataTec.Tests
             Assert.Equal(new[] { "Carl", "Bob" }, Regex.Matches(againScreens[11], @"\| (\w+) \| , \| \d+ \|").Select(m => m.Groups[1].Value));
             // Bob, voted only Average, has the status word the votes give.
             Assert.Matches(@"username: People think that your photo is\n  status: average\n  lookingtxt: !\n(?s).*EverageNumber: 1\n", againScreens.Last());
-            Assert.Contains("| Bob |", Voters.Screens(again)[5]);
+            Assert.Contains("| Bob |", againScreens[5]);
             Assert.Matches(@"ALERT Sorry: You need to have 1000 Credits \[OK\]\n(?s).*PAGE ShopPage", again);
             Assert.DoesNotContain("Do you want to unlock", again);
             Assert.Equal("1000", (string)phone.Profile(Voters.Ana)["Credits"]);
