@@ -114,6 +114,8 @@ namespace BrataTec
 
                 if (!CrossMedia.Current.IsPickPhotoSupported)
                 {
+                    waitingWheel.IsRunning = false;
+                    waitingWheel.IsVisible = false;
                     await DisplayAlert("Not supported", "Your device does not currenty suppor this functionality", "Ok");
                     return;
                 }
@@ -258,9 +260,7 @@ namespace BrataTec
 
                     System.IO.File.Copy(pickedImageFile.Path, distinationFile);
 
-                    // The preview factory below hands back this one stream every time it is
-                    // called.
-                    Stream stream = pickedImageFile.GetStream();
+                    // The preview factory below opens a new stream each time it is called.
 
 
 
@@ -269,7 +269,7 @@ namespace BrataTec
                     {
                         if (selectedImage != null)
                         {
-                            selectedImage.Source = ImageSource.FromStream(() => stream);
+                            selectedImage.Source = ImageSource.FromStream(() => pickedImageFile.GetStream());
 
 
 
@@ -278,7 +278,13 @@ namespace BrataTec
 
 
 
-                });
+                }).ContinueWith(failed => Device.BeginInvokeOnMainThread(() =>
+                {
+                    // A failed copy is told as the picker tells it, and the wheel stops.
+                    DisplayAlert("Denied", "Your request denieded", "Ok");
+                    waitingWheel.IsRunning = false;
+                    waitingWheel.IsVisible = false;
+                }), TaskContinuationOptions.OnlyOnFaulted);
 
 
 
@@ -333,7 +339,12 @@ namespace BrataTec
                         }
                         else
                         {
-                            await DisplayAlert("Error", "Failed to upload image to the server", "OK");
+                            Device.BeginInvokeOnMainThread(() =>
+                            {
+                                DisplayAlert("Error", "Failed to upload image to the server", "OK");
+                                waitingWheel.IsRunning = false;
+                                waitingWheel.IsVisible = false;
+                            });
                             return;
                         }
                         // This lambda runs on a worker thread, so the view changes are marshalled

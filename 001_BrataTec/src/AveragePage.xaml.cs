@@ -15,7 +15,7 @@ namespace BrataTec
     public partial class AveragePage : ContentPage
     {
         /// <summary>
-        /// Entries are added again on each appearance, because listuser is never cleared.
+        /// Built anew on each appearance.
         /// </summary>
         List<WhoVLView.BindObject> listuser;
 
@@ -45,6 +45,7 @@ namespace BrataTec
         }
         void downloadUsersData(Hashtable list)
         {
+            listuser.Clear();
             // Null or empty input hides the spinner and shows the "Nobody voted you yet" message
             // instead of the list.
             if (list == null || list.Count < 1)

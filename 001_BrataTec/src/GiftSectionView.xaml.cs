@@ -29,9 +29,8 @@ namespace BrataTec
             GiftListView.WidthRequest = 140;
             hashtable = ListsManager.Instance.WhoSendMeGiftList;
 
-            // Reads Count before the null check below, so a null WhoSendMeGiftList throws here
-            // rather than being skipped.
-            emptyListMessage.IsVisible = hashtable.Count < 1;
+            // A null WhoSendMeGiftList (not loaded yet) shows the empty message, as an empty one does.
+            emptyListMessage.IsVisible = hashtable == null || hashtable.Count < 1;
             if (hashtable != null)
             {
                 foreach (GiftObject value in hashtable.Values)
@@ -93,8 +92,8 @@ namespace BrataTec
         {
             (sender as AnimatedImage).IsEnabled = false;
             string userId = (sender as AnimatedImage).ClassId;
-            // A chat opens only with users who appear in either bought-chat list. Otherwise the
-            // tap does nothing.
+            // A chat opens only with users who appear in either bought-chat list, and the button is
+            // enabled again once it has opened. Otherwise the tap does nothing.
             if(ListsManager.Instance.WhoIBoughtChatList.ContainsKey(userId) || ListsManager.Instance.WhoBoughtMeChatList.ContainsKey(userId))
             {
                 Models.Chat.StartMeChatWith(UserObject.GetUserObjectByAuthId(userId), () =>
@@ -105,7 +104,10 @@ namespace BrataTec
                     });
                 });
             }
-            (sender as AnimatedImage).IsEnabled = true;
+            else
+            {
+                (sender as AnimatedImage).IsEnabled = true;
+            }
 
         }
 

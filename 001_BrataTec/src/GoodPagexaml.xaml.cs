@@ -45,8 +45,10 @@ namespace BrataTec {
         }
 
         void downloadUsersData(Hashtable list) {
+            // Each appearance builds the list anew.
+            listuser.Clear();
 
-            if (list.Count < 1) {
+            if (list == null || list.Count < 1) {
 
                 Task.Run(() => {
                     Device.BeginInvokeOnMainThread(async () => {

@@ -311,6 +311,7 @@ namespace BrataTec
                     }
                     else
                     {
+                        switchUIonDefault();
                         DisplayAlert("Error", result, "OK");
                     }
                 });
@@ -319,12 +320,13 @@ namespace BrataTec
 
         /// <summary>
         /// A null error means the Facebook sign-in succeeded, so the page stays in the waiting
-        /// state until fbReady swaps the view.
+        /// state until fbReady swaps the view; an error restores the default buttons.
         /// </summary>
         public void OnFaceBookLoggedIn(string error)
         {
             if (error != null)
             {
+                switchUIonDefault();
                 DisplayAlert("Error", error, "OK");
             }
             else

@@ -41,7 +41,7 @@ namespace BrataTec
             Hashtable WhoIBoughtHash = ListsManager.Instance.WhoIBoughtList;
             Hashtable WhoIBoughtChat = ListsManager.Instance.WhoIBoughtChatList;
             Hashtable WhoBoughtMeChat = ListsManager.Instance.WhoBoughtMeChatList;
-            var i = 1;
+            var i = 0;
             listuser.Clear();
 
             if (list.Count < 1)

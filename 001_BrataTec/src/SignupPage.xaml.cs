@@ -92,6 +92,8 @@ namespace BrataTec
                             var note = _firebaseService.saveUser(userResult);
                             // Back to profile page
                             if(note != null){
+                                waitingWheel.IsRunning = false;
+                                waitingWheel.IsVisible = false;
                                 await DisplayAlert("Error", note, "OK");
                             }else {
                                 Device.BeginInvokeOnMainThread(() =>{
@@ -101,11 +103,16 @@ namespace BrataTec
                                 });
                             }
                         });
-                }catch(Exception){
+                }catch(Exception ex){
+                    waitingWheel.IsRunning = false;
+                    waitingWheel.IsVisible = false;
+                    await DisplayAlert("Error", ex.Message, "OK");
                 }
             }
             else
             {
+                waitingWheel.IsRunning = false;
+                waitingWheel.IsVisible = false;
                 await DisplayAlert("Error", result, "OK");
             }
         }

@@ -41,9 +41,8 @@ namespace BrataTec
             UserObject obj = (from user in listuserobj
                               where user.GetID == userID
                               select user).First<UserObject>();
-            // Both checks use a strict comparison, so a balance of exactly 10000 counts as too
-            // little here and the prompt is skipped.
-            if (CurrentUser.User.GetCredits > 10000)
+            // A balance of at least 10000 gets the prompt.
+            if (CurrentUser.User.GetCredits >= 10000)
             {
                 await Task.Run(async () =>
                 {
@@ -52,9 +51,9 @@ namespace BrataTec
                         if (await Application.Current.MainPage.DisplayAlert("", "Open the chat with this person for 10000 credits?", "Yes", "No"))
                         {
                             // The balance is read again after the user answers, because it may
-                            // have changed while the prompt was open; at exactly 10000 the user
-                            // goes to the shop instead.
-                            if (CurrentUser.User.GetCredits <= 10000)
+                            // have changed while the prompt was open; below 10000 the user goes
+                            // to the shop instead.
+                            if (CurrentUser.User.GetCredits < 10000)
                             {
                                 await Application.Current.MainPage.DisplayAlert("Sorry", "You need to have 10000 Credits", "OK");
                                 await Application.Current.MainPage.Navigation.PushAsync(new ShopPage("10.000", 10000));

@@ -46,9 +46,11 @@ namespace BrataTec
 
         void downloadUsersData(Hashtable lis)
         {
-            // An empty table stops the spinner and shows the "Nobody voted you yet" message
+            // Each appearance builds the list anew.
+            listuser.Clear();
+            // A null or empty table stops the spinner and shows the "Nobody voted you yet" message
             // instead of the list.
-            if (lis.Count < 1)//if there is nobody in liked this profile
+            if (lis == null || lis.Count < 1)//if there is nobody in liked this profile
             {
                 Task.Run(() =>
                 {
@@ -81,8 +83,6 @@ namespace BrataTec
                 listuser.Add(userBind);//add to the list
                 
 
-                // listuser only grows and is never cleared, so the list is shown only on the first
-                // appearance; on later appearances the count already differs from lis.Count.
                 if (lis.Count == listuser.Count)//if all people has downloaded then display the list 
                 {
                     Device.BeginInvokeOnMainThread(() =>

@@ -464,6 +464,10 @@ namespace BrataTec
             {
                 openWellDonePage(animateRight);
             }
+            else
+            {
+                dragable.TranslateTo(0, 0, 0);
+            }
         }
 
         void click_perfect(object sender, System.EventArgs e)
@@ -486,10 +490,13 @@ namespace BrataTec
 
         /// <summary>
         /// Perfect awards 50 before the vote result is known, so the credit is kept even when no
-        /// match comes back. A null userID means no match, so only the continuation runs.
+        /// match comes back. A null userID means no match, so only the continuation runs. Input is
+        /// off until the continuation's animation turns it back on, so a second tap or swipe can't
+        /// vote again.
         /// </summary>
         void openWellDonePage(Action whenDone)
         {
+            interactionsEnabled = false;
             currentUser.AddCreditsAndPoints(50, _firebaseService);
 
             dataManager.VotePerfect((userID) =>

@@ -425,7 +425,7 @@ namespace BrataTec
                         // again just before the purchase attempt.
                         chatRequestUser = user;
                         // An existing chat bought by either side opens without charging again.
-                        if (ListsManager.Instance.WhoIBoughtChatList != null && ListsManager.Instance.WhoIBoughtChatList != null)
+                        if (ListsManager.Instance.WhoIBoughtChatList != null && ListsManager.Instance.WhoBoughtMeChatList != null)
                         {
                             if (ListsManager.Instance.WhoIBoughtChatList.ContainsKey(user.AuthID) ||//I have bought chat between us, subscribe to it
                  ListsManager.Instance.WhoBoughtMeChatList.ContainsKey(user.AuthID))//they have bought chat between us, subscribe to it
@@ -437,13 +437,18 @@ namespace BrataTec
                                         user = null;
                                         chatRequestUser = null;
                                         chatIconButton.IsVisible = true;
+                                        chatIconButton.IsEnabled = true;
                                         waitingWheelChat.IsVisible = false;
                                         waitingWheelChat.IsRunning = false;
                                     });
                                 }
                                 catch (Exception)
                                 {
-
+                                    chatRequestUser = null;
+                                    chatIconButton.IsVisible = true;
+                                    chatIconButton.IsEnabled = true;
+                                    waitingWheelChat.IsVisible = false;
+                                    waitingWheelChat.IsRunning = false;
                                 }
                                 return;
                             }
@@ -468,6 +473,7 @@ namespace BrataTec
                         else
                         {
                             chatIconButton.IsVisible = true;
+                            chatIconButton.IsEnabled = true;
                             waitingWheelChat.IsVisible = false;
                             waitingWheelChat.IsRunning = false;
                             DisplayAlert("Sorry", response, "OK");
@@ -495,14 +501,13 @@ namespace BrataTec
                 });
 
                 
-                if (ListsManager.Instance.WhoIBoughtChatList != null && ListsManager.Instance.WhoIBoughtChatList != null)
+                if (ListsManager.Instance.WhoIBoughtChatList != null && ListsManager.Instance.WhoBoughtMeChatList != null)
                 {
                     if (ListsManager.Instance.WhoIBoughtChatList.ContainsKey(user.AuthID) ||//I have bought chat between us, subscribe to it
      ListsManager.Instance.WhoBoughtMeChatList.ContainsKey(user.AuthID))//they have bought chat between us, subscribe to it
                     {
                         Models.Chat.StartMeChatWith(user, () =>
                         {
-                            chatRequest(user);
                             chatRequestUser = null;
                             chatIconButton.IsVisible = true;
                             waitingWheelChat.IsVisible = false;

@@ -17,7 +17,8 @@ namespace BrataTec {
 			username.Text = CurrentUser.User.Name + "!";
 			mypic.Source = CurrentUser.User.getImageURL;
 
-			// Callback fills matchpic and matchname; until it runs, respondentUser stays null.
+			// Callback fills matchpic and matchname; until it runs, respondentUser stays null and
+			// the chat opens with the user as the local cache holds them.
 			_firebaseService.getUser(this.matchUserId, (user) => {
 				respondentUser = user;
 				matchpic.Source = user.getImageURL;
@@ -50,7 +51,7 @@ namespace BrataTec {
 
 		private void openchatPage() {
 			Device.BeginInvokeOnMainThread(() => {
-				Models.Chat.StartMeChatWith(respondentUser, () => {chat.IsEnabled = true;});
+				Models.Chat.StartMeChatWith(respondentUser ?? UserObject.GetUserObjectByAuthId(matchUserId), () => {chat.IsEnabled = true;});
 			});
 		}
 

@@ -56,6 +56,7 @@ namespace BrataTec
 
         async void clicked_verygood(object sender, EventArgs e)
         {
+            (sender as Frame).IsEnabled = false;
             // Animation failures are swallowed so that navigation to the voter list still happens.
             try
             {
@@ -68,6 +69,7 @@ namespace BrataTec
             // The list is read at tap time, so if the download has not finished the page receives
             // whatever the manager holds then.
             await Navigation.PushAsync(new VeryGoodPage(ListsManager.Instance.WhoVotedMeVerygoodList));
+            (sender as Frame).IsEnabled = true;
         }
 
         private void boost_Profile(object sender, EventArgs e)
@@ -117,11 +119,12 @@ namespace BrataTec
         }
 
         /// <summary>
-        /// Unlike the perfect handler, good and average never disable their frame, so quick
-        /// repeated taps can push the page more than once.
+        /// As in the perfect handler, the frame is off until the page has been pushed, so quick
+        /// repeated taps push it once.
         /// </summary>
         private void clicked_good(object sender, EventArgs e)
         {
+            (sender as Frame).IsEnabled = false;
             Task.Run(async () =>
             {
                 await Task.Delay(50);
@@ -138,6 +141,7 @@ namespace BrataTec
                     }
 
                     await Navigation.PushAsync(new GoodPagexaml(ListsManager.Instance.WhoVotedMeGoodList));
+                    (sender as Frame).IsEnabled = true;
                 });
 
             });
@@ -145,6 +149,7 @@ namespace BrataTec
 
         private void clicked_average(object sender, EventArgs e)
         {
+            (sender as Frame).IsEnabled = false;
             Task.Run(async () =>
             {
                 await Task.Delay(50);
@@ -159,6 +164,7 @@ namespace BrataTec
                     {
                     }
                     await Navigation.PushAsync(new AveragePage(ListsManager.Instance.WhoVotedMeEverageList));
+                    (sender as Frame).IsEnabled = true;
                 });
             });
         }

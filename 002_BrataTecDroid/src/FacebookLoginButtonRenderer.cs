@@ -35,6 +35,7 @@ namespace BrataTec.Droid
         /// </summary>
         protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.View> e)
         {
+            base.OnElementChanged(e);
             if (Control == null)
             {
                 // The element is expected to be a FacebookLoginButton; any other type leaves this
@@ -154,7 +155,8 @@ namespace BrataTec.Droid
 
         /// <summary>
         /// Unregisters from the shared callback manager so a disposed button receives no further
-        /// login results; the disposed flag prevents doing this twice.
+        /// login results; the disposed flag prevents doing this twice. The base renderer then
+        /// releases the rest.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
@@ -176,7 +178,7 @@ namespace BrataTec.Droid
             {
 
             }
-
+            base.Dispose(disposing);
         }
 
 

@@ -21,6 +21,11 @@ namespace BrataTec.Droid
     {
         static DocumentReference _firestoreRoot;
         static string UserToken;
+        static Task _tokenFetch = Task.CompletedTask;
+        static IListenerRegistration _usersListener;
+        static DatabaseReference _chatsRef;
+        static IValueEventListener _chatsListener;
+        static readonly Dictionary<string, IValueEventListener> _messagesListeners = new Dictionary<string, IValueEventListener>();
 
         public class SuccessListener : Java.Lang.Object, IOnSuccessListener, IEventListener
         {
@@ -112,7 +117,9 @@ namespace BrataTec.Droid
             try
             {
                 var usersRoot = FirestoreRoot.Collection("Users");
-                usersRoot.AddSnapshotListener(new SuccessListener((snapshot) =>
+                // A new download replaces the listener of the one before.
+                _usersListener?.Remove();
+                _usersListener = usersRoot.AddSnapshotListener(new SuccessListener((snapshot) =>
                 {
                     List<ProtoUserObject> users = new List<ProtoUserObject>();
 
@@ -427,7 +434,7 @@ namespace BrataTec.Droid
             var user = FirebaseAuth.GetInstance(MainActivity.app).CurrentUser;
             if (user != null)
             {
-                Task.Run(async () =>
+                _tokenFetch = Task.Run(async () =>
                 {
                     var token = await user.GetIdTokenAsync(true);
                     UserToken = token.Token;
@@ -473,9 +480,14 @@ namespace BrataTec.Droid
             return null;
         }
 
+        /// <summary>
+        /// Waits for the token fetch to end, so the token is the fresh one, and a failed fetch
+        /// throws here. It blocks, so it is called off the main thread.
+        /// </summary>
         public string GetUserToken()
         {
-            UserToken = callForUserToken();
+            callForUserToken();
+            _tokenFetch.Wait();
             return UserToken;
         }
 
@@ -687,7 +699,10 @@ namespace BrataTec.Droid
                 var database = FirebaseDatabase.GetInstance(Constant.FirebaseURL);
                 DatabaseReference chatsRef = database.GetReference("Chats");
                 DatabaseReference userChatsRef = chatsRef.Child(userId);
-                userChatsRef.AddValueEventListener(new ValueEventListener(snapshot =>
+                // A new request replaces the listener of the one before.
+                _chatsRef?.RemoveEventListener(_chatsListener);
+                _chatsRef = userChatsRef;
+                _chatsListener = userChatsRef.AddValueEventListener(new ValueEventListener(snapshot =>
                 {
                     List<Chat> chats = new List<Chat>();
 
@@ -760,7 +775,12 @@ namespace BrataTec.Droid
             {
                 DatabaseReference chatsRef = FirebaseDatabase.GetInstance(Constant.FirebaseURL).GetReference("ChatsThreads");
                 DatabaseReference chatRef = chatsRef.Child(chatId);
-                chatRef.AddValueEventListener(new ValueEventListener(snapshot =>
+                // Opening a chat again replaces its listener, so the messages go to the newest page.
+                if (_messagesListeners.TryGetValue(chatId, out var oldListener))
+                {
+                    chatRef.RemoveEventListener(oldListener);
+                }
+                _messagesListeners[chatId] = chatRef.AddValueEventListener(new ValueEventListener(snapshot =>
                 {
                     List<Models.Message> messages = new List<Models.Message>();
 
@@ -936,7 +956,7 @@ namespace BrataTec.Droid
             {
                 DatabaseReference databaseReference = FirebaseDatabase.GetInstance(Constant.FirebaseURL)
                     .GetReference("UsersNotifications");
-                databaseReference.Child(notification.notificationID).SetValue(new JavaObjectWrapper(notification));
+                databaseReference.Child(notification.userto).Child(notification.notificationID).SetValue(new JavaObjectWrapper(notification));
             }
             catch (Exception ex)
             {

@@ -53,8 +53,8 @@ namespace BrataTec.Droid
             var docFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
             string dbPath = Path.Combine(docFolder, DBName);
             
-            // The static app survives a re-created activity, so the Firebase setup,
-            // LoadApplication and the screen-size values only run the first time in the process.
+            // The static app survives a re-created activity, so the Firebase setup only runs the
+            // first time in the process; each new activity loads the application again.
             if (app == null)
             {
                 var options = new FirebaseOptions.Builder()
@@ -81,13 +81,12 @@ namespace BrataTec.Droid
                 }
 
                 DependencyService.Register<FirebaseServices>();
-                LoadApplication(new App(dbPath));
-                // Screen size is stored in density-independent units. For example, 1920 pixels at
-                // density 3.0 gives 640.
-                App.ScreenHeight = (int)(this.Resources.DisplayMetrics.HeightPixels / this.Resources.DisplayMetrics.Density);
-                App.ScreenWidth = (int)(this.Resources.DisplayMetrics.WidthPixels / this.Resources.DisplayMetrics.Density);
-
             }
+            LoadApplication(new App(dbPath));
+            // Screen size is stored in density-independent units. For example, 1920 pixels at
+            // density 3.0 gives 640.
+            App.ScreenHeight = (int)(this.Resources.DisplayMetrics.HeightPixels / this.Resources.DisplayMetrics.Density);
+            App.ScreenWidth = (int)(this.Resources.DisplayMetrics.WidthPixels / this.Resources.DisplayMetrics.Density);
 
             // Token work runs off the UI thread because the instance-id calls block. An exception
             // thrown inside this task is not observed by OnCreate and does not stop startup.

@@ -1,7 +1,7 @@
 // Stand-in for Firebase.Database (Xamarin.Firebase.Database): the realtime database as a JSON
 // tree (the stand-in's data member "database"), with references, Push ids ordered by time, value
-// and single-value listeners, LimitToLast, and children in Firebase key order (integer keys
-// first, by number, then the others by text).
+// listeners (until removed) and single-value listeners, LimitToLast, and children in Firebase key
+// order (integer keys first, by number, then the others by text).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,6 +50,12 @@ namespace Firebase.Database
             }
             Store.Post(() => listener.OnDataChange(snapshot));
             return listener;
+        }
+
+        public void RemoveEventListener(IValueEventListener listener)
+        {
+            lock (Store.Lock)
+                listening.RemoveAll(q => q.listener == listener);
         }
 
         public void AddListenerForSingleValueEvent(IValueEventListener listener)

@@ -1,6 +1,6 @@
 // Stand-in for Firebase.Firestore (Xamarin.Firebase.Firestore): documents kept in the stand-in's
 // data (member "firestore", document path -> fields), Set, Get, and collection snapshot listeners
-// called at once and on each change of the collection.
+// called at once and on each change of the collection until removed.
 using System.Collections.Generic;
 using System.Linq;
 using Android.Gms.Tasks;
@@ -16,6 +16,20 @@ namespace Firebase.Firestore
     public class FirebaseFirestoreException : FirebaseException
     {
         public FirebaseFirestoreException(string message) : base(message) { }
+    }
+
+    public interface IListenerRegistration
+    {
+        void Remove();
+    }
+
+    class ListenerRegistration : Java.Lang.Object, IListenerRegistration
+    {
+        readonly System.Action remove;
+
+        internal ListenerRegistration(System.Action remove) { this.remove = remove; }
+
+        public void Remove() => remove();
     }
 
     public class FirebaseFirestore : Java.Lang.Object
@@ -34,7 +48,7 @@ namespace Firebase.Firestore
 
         public DocumentReference Document(string documentPath) => new DocumentReference(path + "/" + documentPath);
 
-        public void AddSnapshotListener(IEventListener listener)
+        public IListenerRegistration AddSnapshotListener(IEventListener listener)
         {
             QuerySnapshot snapshot;
             lock (Store.Lock)
@@ -43,6 +57,11 @@ namespace Firebase.Firestore
                 snapshot = Snapshot(path);
             }
             Store.Post(() => listener.OnEvent(snapshot, null));
+            return new ListenerRegistration(() =>
+            {
+                lock (Store.Lock)
+                    listening.Remove((path, listener));
+            });
         }
 
         /// <summary>Callers hold the lock.</summary>

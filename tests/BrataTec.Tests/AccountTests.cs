@@ -14,10 +14,12 @@ namespace BrataTec.Tests
         public void SignUpChecksTheFieldsAndTheBirthdayAndRefusesATakenEmailThenMakesTheUser()
         {
             var phone = new Phone();
+            // Ana's e-mail is also the phone's Facebook account's: the Facebook login is refused.
+            phone.Settings["FACEBOOK_STUB_ACCOUNT"] = "1001;Ana Fb;ana@example.com";
             var seventeen = DateTime.Today.AddYears(-17);
             var screen = phone.Run(Phone.SignUp("Ana", "ana@example.com", true).Concat(Phone.LogOut).Concat(new[]
             {
-                "tap Create New Account", "tap signupButton",
+                "tap fbLoginButton", "waitfor ALERT Error", "tap Create New Account", "tap signupButton",
                 "type nameEntry Bob", "type emailEntry ana@example.com", "type passwordEntry secret12", "tap signupButton",
                 "pick genderPicker 0", $"date birthdayPicker {Day(seventeen.AddDays(1))}", "tap signupButton",
                 $"date birthdayPicker {Day(DateTime.Today.AddYears(-75).AddDays(-1))}", "tap signupButton",
@@ -27,6 +29,11 @@ namespace BrataTec.Tests
 
             Assert.Equal(2, Regex.Matches(screen, "ALERT Alert: You have to fill up all the information").Count);
             Assert.Equal(2, Regex.Matches(screen, "ALERT Alert: Please enter your valid date of birth").Count);
+            // After either refusal the page is usable again: no wheel, no button left disabled.
+            Assert.Matches(@"(?s)ALERT Error: An account already exists with the same email address[^\n]*\n((?!FbLoginIndicator|DISABLED).)*PAGE SignupPage", screen);
+            var refused = Regex.Match(screen, @"ALERT Error: The email address is already in use[^\n]*\n(PAGE SignupPage[^\n]*\n(  [^\n]*\n)*)").Groups[1].Value;
+            Assert.Contains("signupButton: Done!", refused);
+            Assert.DoesNotContain("waitingWheel", refused);
             Assert.Matches(@"(?s)ALERT Error: The email address is already in use.*PAGE ProfilePage[^\n]*\n.*userNameLabel: Bob\n.*creditsLabel: Credits: 1000", screen);
             var ana = phone.Profile("ana@example.com");
             var bob = phone.Profile("bob@example.com");

@@ -37,10 +37,10 @@ namespace BrataTec.Tests
             string ana = phone.UserId(Voters.Ana), bob = phone.UserId(Voters.Bob);
             Assert.NotNull(phone.Database($"iVoted/{ana}/Bought/{bob}"));
 
-            // With 1,000 credits (or fewer) the unlock is refused and the shop opens; Bob stays uncovered.
+            // With fewer than 1,000 credits the unlock is refused and the shop opens; Bob stays uncovered.
             // Also a Good voter who signed up on another phone since this phone's cache was filled.
             var data = phone.Firebase;
-            data["firestore"]["Votemee/main/Users/" + ana]["Credits"] = "1000";
+            data["firestore"]["Votemee/main/Users/" + ana]["Credits"] = "999";
             data["database"]["Votes"][ana]["Good"]["newVoterOfAnotherPhone"] = (string)phone.Database($"Votes/{ana}/Good/{bob}");
             File.WriteAllText(phone.DataFile, data.ToString());
             var again = phone.Run(new[] { "waitfor PAGE ProfilePage", "tap whovotedme", "wait 1", "tap PERFECT", "wait 1", "tap 1000 Credits", "wait 1",
@@ -56,7 +56,7 @@ namespace BrataTec.Tests
             Assert.Contains("| Bob |", againScreens[5]);
             Assert.Matches(@"ALERT Sorry: You need to have 1000 Credits \[OK\]\n(?s).*PAGE ShopPage", again);
             Assert.DoesNotContain("Do you want to unlock", again);
-            Assert.Equal("1000", (string)phone.Profile(Voters.Ana)["Credits"]);
+            Assert.Equal("999", (string)phone.Profile(Voters.Ana)["Credits"]);
             Assert.Single(phone.Database($"iVoted/{ana}/Bought").Children());
         }
     }

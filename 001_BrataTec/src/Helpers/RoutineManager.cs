@@ -270,7 +270,7 @@ namespace BrataTec.Helpers
             var time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString();
             _firebaseService.saveUserNotification(new NotificationObject
             {
-                notificationID = receiverId + "/" + time + "-" + Guid.NewGuid().ToString("N").Substring(0, 6),
+                notificationID = time + "-" + Guid.NewGuid().ToString("N").Substring(0, 6),
                 title = title,
                 message = message,
                 dataObj = dataObj,

@@ -104,9 +104,8 @@ namespace BrataTec.Views
 
 				var partnerID = line.User.AuthID;
 
-				// A balance of exactly 1000 is also refused, so unlocking needs more than 1000
-				// credits.
-				if (CurrentUser.User.GetCredits <= 1000)
+				// Unlocking needs at least 1000 credits.
+				if (CurrentUser.User.GetCredits < 1000)
 				{
 					await App.Current.MainPage.DisplayAlert("Sorry", "You need to have 1000 Credits", "OK");
 
@@ -137,9 +136,9 @@ namespace BrataTec.Views
 					}
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
-				
+				await App.Current.MainPage.DisplayAlert("Error", ex.Message, "OK");
 			}
 		}
 
@@ -194,8 +193,8 @@ namespace BrataTec.Views
 
 						if (p)
 						{
-							// As with unlocking, a balance of exactly 10000 is refused.
-							if (CurrentUser.User.GetCredits <= 10000)
+							// As with unlocking, a balance below the price is refused.
+							if (CurrentUser.User.GetCredits < 10000)
 							{
 								await App.Current.MainPage.DisplayAlert("Sorry", "You need to have 10000 Credits", "OK");
 
