@@ -33,7 +33,7 @@ namespace BrataTec.Droid
             Android.Util.Log.Debug(TAG, "Notification Message Body: " + notification.Body);
 
             // The id stays null here; the "from" data entry is only logged, never passed on.
-            var id = (string)null;
+            string id = null;
 
             if (message.Data != null && message.Data.ContainsKey("from"))
             {
