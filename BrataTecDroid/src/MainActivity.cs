@@ -49,9 +49,8 @@ namespace BrataTec.Droid
 
             Forms.Init(this, savedInstanceState);
 
-            var DBName = Constant.DBName;
             var docFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
-            string dbPath = Path.Combine(docFolder, DBName);
+            string dbPath = Path.Combine(docFolder, Constant.DBName);
             
             // The static app survives a re-created activity, so the Firebase setup only runs the
             // first time in the process; each new activity loads the application again.
