@@ -321,8 +321,8 @@ namespace BrataTec.Droid
                     .SetValue(vote.unixtime);
 
 
-                DatabaseReference databaseReference1 = FirebaseDatabase.GetInstance(Constant.FirebaseURL).GetReference(Constant.VotesKey);
-                databaseReference1
+                DatabaseReference votesReference = FirebaseDatabase.GetInstance(Constant.FirebaseURL).GetReference(Constant.VotesKey);
+                votesReference
                     .Child(vote.votedId)
                     .Child(vote.mark)
                     .Child(vote.voterId)
@@ -550,9 +550,9 @@ namespace BrataTec.Droid
                 try
                 {
                     DatabaseReference databaseReference = FirebaseDatabase.GetInstance(Constant.FirebaseURL).GetReference(branch);
-                    DatabaseReference b1Referance = databaseReference.Child(userId).Child(mark);
+                    DatabaseReference markReference = databaseReference.Child(userId).Child(mark);
 
-                    b1Referance.AddListenerForSingleValueEvent(new ValueEventListener(snapshot =>
+                    markReference.AddListenerForSingleValueEvent(new ValueEventListener(snapshot =>
                     {
                         Hashtable ret = new Hashtable();
 
@@ -915,9 +915,9 @@ namespace BrataTec.Droid
                     {
                         DataSnapshot snap = (DataSnapshot)it.Next();
                         string id = snap.Key;
-                        NotificationObject val = JavaObjectWrapper.notificationObject(snap);
-                        val.notificationID = id;
-                        ret.Add(val, val.time);
+                        NotificationObject notification = JavaObjectWrapper.notificationObject(snap);
+                        notification.notificationID = id;
+                        ret.Add(notification, notification.time);
                     }
 
                     callback(ret);
