@@ -375,8 +375,7 @@ namespace BrataTec.Droid
 
         public bool IsUserSigned()
         {
-            var myFirebase = MainActivity.app;
-            var auth = FirebaseAuth.GetInstance(myFirebase);
+            var auth = FirebaseAuth.GetInstance(MainActivity.app);
             var user = auth.CurrentUser;
             bool ret = user != null;
             if (ret)
