@@ -115,10 +115,10 @@ namespace BrataTec.Droid
             public string getAccessToken(Java.Lang.Object result)
             {
                 // Assumes the result is a LoginResult; any other type makes the next line throw.
-                var my = result as LoginResult;
-                view.UserId = my.AccessToken.UserId;
-                view.Token = my.AccessToken.Token;
-                return my.AccessToken.Token;
+                var loginResult = result as LoginResult;
+                view.UserId = loginResult.AccessToken.UserId;
+                view.Token = loginResult.AccessToken.Token;
+                return loginResult.AccessToken.Token;
             }
 
             public void OnCancel()
