@@ -182,12 +182,12 @@ namespace BrataTec.Models
             {
                 var me = CurrentUser.User;
                 string ownerUserId = me.AuthID;
-                string currentUserId = respondentUser.AuthID;
+                string respondentUserId = respondentUser.AuthID;
 
                 CurrentUser.FirebaseServices.GetChats(ownerUserId, async (List<Chat> list) =>
                 {
                     // this will return the chat thread if exists
-                    Chat chat = list.FirstOrDefault(i => i.UserOwnerId == currentUserId || i.UserRespondentId == currentUserId);
+                    Chat chat = list.FirstOrDefault(i => i.UserOwnerId == respondentUserId || i.UserRespondentId == respondentUserId);
 
                     if (chat == null)
                     {
@@ -200,7 +200,7 @@ namespace BrataTec.Models
                             RespondentImageURL = respondentUser.ImageURL,
                             OwnerImageURL = me.ImageURL,
                             UserOwnerId = ownerUserId,
-                            UserRespondentId = currentUserId,
+                            UserRespondentId = respondentUserId,
                         };
 
                         // The callback and the returned error are separate paths; readyCallback
