@@ -321,11 +321,11 @@ namespace BrataTec
                         // The copy is shrunk so its larger side is at most maxImageDimension, then
                         // encoded as JPEG at quality 80. Blocking on Result here stays off the UI
                         // thread because this runs inside Task.Run.
-                        var teste = imageLoader.LoadFile(distinationFile)
+                        var jpegStreamTask = imageLoader.LoadFile(distinationFile)
                         .DownSample(maxImageDimension) // downsample
                         .AsJPGStreamAsync(80);
 
-                        Stream pickedImageFileStream = teste.Result;
+                        Stream pickedImageFileStream = jpegStreamTask.Result;
 
                         string userImage = await RoutineManager.Instance.UploadImageToFirebase(pickedImageFileStream);
 
