@@ -65,14 +65,14 @@ namespace BrataTec
             foreach (string s in list.Keys)
             {
                 UserObject userObject = UserObject.GetUserObjectByAuthId(s);
-                int prevote = 0;
+                int unixtime = 0;
                 try
                 {
                     // A vote that cannot be converted stays 0 rather than stopping the loop.
-                    prevote = Convert.ToInt32(list[s]);
+                    unixtime = Convert.ToInt32(list[s]);
                 }catch(Exception) { }
 
-                WhoVLView.BindObject bindObject = new WhoVLView.BindObject(userObject, prevote);
+                WhoVLView.BindObject bindObject = new WhoVLView.BindObject(userObject, unixtime);
 
                 listuser.Add(bindObject);
 

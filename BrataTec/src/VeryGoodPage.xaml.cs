@@ -16,7 +16,7 @@ namespace BrataTec
         IFirebaseServices _firebaseService;
 
         /// <summary>
-        /// Keys are the auth ids of the voters; each value is read as that voter's vote type.
+        /// Keys are the auth ids of the voters; each value is read as that voter's vote time.
         /// </summary>
         public VeryGoodPage(Hashtable list)
         {
@@ -69,17 +69,17 @@ namespace BrataTec
             {
                 UserObject user = UserObject.GetUserObjectByAuthId(userId);
                 
-                int typ=0;
+                int unixtime=0;
                 try
                 {
-                    // The table value is converted to an int vote type; if it cannot be converted,
-                    // typ stays 0 instead of the loop aborting.
-                    typ = Convert.ToInt32(list[userId]);
+                    // The table value is converted to an int vote time; if it cannot be converted,
+                    // unixtime stays 0 instead of the loop aborting.
+                    unixtime = Convert.ToInt32(list[userId]);
                 }
                 catch (Exception)
                 { }
 
-                BindObject userBind = new BindObject(user, typ);//prepare the variables
+                BindObject userBind = new BindObject(user, unixtime);//prepare the variables
                 listuser.Add(userBind);//add to the list
                 
 
