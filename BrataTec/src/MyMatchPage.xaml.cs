@@ -37,7 +37,7 @@ namespace BrataTec
         public void downloadUsersData(Hashtable list, bool callDisplay = true)
         {
             Hashtable PerfectHashtable = ListsManager.Instance.WhoVotedMePerfectList;
-            Hashtable WhoIVotedMe = ListsManager.Instance.WhoIVotedPerfectList;
+            Hashtable WhoIVotedPerfect = ListsManager.Instance.WhoIVotedPerfectList;
             Hashtable WhoIBoughtHash = ListsManager.Instance.WhoIBoughtList;
             Hashtable WhoIBoughtChat = ListsManager.Instance.WhoIBoughtChatList;
             Hashtable WhoBoughtMeChat = ListsManager.Instance.WhoBoughtMeChatList;
@@ -81,7 +81,7 @@ namespace BrataTec
                             tempBinObj.unixtime = Convert.ToInt64(PerfectHashtable[userData.AuthID].ToString());
                         }
 
-                        if (PerfectHashtable.ContainsKey(userData.AuthID) && WhoIVotedMe.ContainsKey(userData.AuthID))
+                        if (PerfectHashtable.ContainsKey(userData.AuthID) && WhoIVotedPerfect.ContainsKey(userData.AuthID))
                         {
                             tempBinObj.ItIsPerfectMatch = true;
                             tempBinObj.CanHaveChat = true;
@@ -89,7 +89,7 @@ namespace BrataTec
                             tempBinObj.enablePictureViewer = true;
 
                             var tm = PerfectHashtable[userData.AuthID].ToString();
-                            var tm2 = WhoIVotedMe[userData.AuthID].ToString();
+                            var tm2 = WhoIVotedPerfect[userData.AuthID].ToString();
                             var val1 = Convert.ToInt64(tm);
                             var val1a = Convert.ToInt64(tm2);
                             tempBinObj.unixtime = val1 > val1a ? val1 : val1a;
