@@ -88,11 +88,9 @@ namespace BrataTec
                             tempBinObj.HaveToCover = false;
                             tempBinObj.enablePictureViewer = true;
 
-                            var tm = PerfectHashtable[userData.AuthID].ToString();
-                            var tm2 = WhoIVotedPerfect[userData.AuthID].ToString();
-                            var val1 = Convert.ToInt64(tm);
-                            var val1a = Convert.ToInt64(tm2);
-                            tempBinObj.unixtime = val1 > val1a ? val1 : val1a;
+                            var votedMeTime = Convert.ToInt64(PerfectHashtable[userData.AuthID].ToString());
+                            var iVotedTime = Convert.ToInt64(WhoIVotedPerfect[userData.AuthID].ToString());
+                            tempBinObj.unixtime = votedMeTime > iVotedTime ? votedMeTime : iVotedTime;
 
                             if (!(WhoIBoughtChat.ContainsKey(userData.AuthID) && WhoBoughtMeChat.ContainsKey(userData.AuthID)))
                             {
