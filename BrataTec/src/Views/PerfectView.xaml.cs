@@ -23,13 +23,13 @@ namespace BrataTec.Views
 
 			UserObject user;
 
-			public BindObject(UserObject obj, bool uncoverd, bool havechat, bool perfectmatch, bool disablepic)
+			public BindObject(UserObject obj, bool haveToCover, bool havechat, bool perfectmatch, bool enablePicture)
 			{
 				user = obj;
 
-				HaveToCover = uncoverd;
+				HaveToCover = haveToCover;
 				CanHaveChat = havechat;
-				enablePictureViewer = disablepic;
+				enablePictureViewer = enablePicture;
 				ItIsPerfectMatch = perfectmatch;
 			}
 		
