@@ -189,9 +189,9 @@ namespace BrataTec.Views
 					}
 					else
 					{
-						var p = await App.Current.MainPage.DisplayAlert("", "Open the chat with this person for 10000 credits?", "Yes", "No");
+						var result = await App.Current.MainPage.DisplayAlert("", "Open the chat with this person for 10000 credits?", "Yes", "No");
 
-						if (p)
+						if (result)
 						{
 							// As with unlocking, a balance below the price is refused.
 							if (CurrentUser.User.GetCredits < 10000)
