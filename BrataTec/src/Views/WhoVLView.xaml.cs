@@ -79,8 +79,8 @@ namespace BrataTec.Views
         /// </summary>
         private void giftbutton_Clicked(object sender, EventArgs e)
         {
-            ((sender as AnimatedImage)).IsEnabled = false;
-            var userID = ((sender as AnimatedImage)).ClassId;
+            (sender as AnimatedImage).IsEnabled = false;
+            var userID = (sender as AnimatedImage).ClassId;
             // The push is delayed briefly and then marshalled back to the main thread, since
             // navigation must run on the UI thread.
             Task.Run(async () =>
@@ -89,7 +89,7 @@ namespace BrataTec.Views
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     await Navigation.PushAsync(new GiftsShopPage(userID));
-                    ((sender as AnimatedImage)).IsEnabled = true;
+                    (sender as AnimatedImage).IsEnabled = true;
                 });
 
             });
@@ -97,7 +97,7 @@ namespace BrataTec.Views
 
         private async void chatbutton_Clicked(object sender, EventArgs e)
         {
-            ((sender as AnimatedImage)).IsEnabled = false;
+            (sender as AnimatedImage).IsEnabled = false;
             
             var userID = ((sender as AnimatedImage)).ClassId;
 
@@ -113,7 +113,7 @@ namespace BrataTec.Views
                     {
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            ((sender as AnimatedImage)).IsEnabled = true;
+                            (sender as AnimatedImage).IsEnabled = true;
                             MatchesListView.EndRefresh();
                         });
                     });
@@ -144,19 +144,19 @@ namespace BrataTec.Views
                     {
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            ((sender as AnimatedImage)).IsEnabled = true;
+                            (sender as AnimatedImage).IsEnabled = true;
                             MatchesListView.EndRefresh();
                         });
                     });
                 }
-                ((sender as AnimatedImage)).IsEnabled = true;
+                (sender as AnimatedImage).IsEnabled = true;
             }
         }
         private void userPicture_Clicked(object sender, EventArgs e)
         {
             this.IsEnabled = false;
             // ClassId carries the user id bound in the row template.
-            var userID = ((sender as View).ClassId);
+            var userID = (sender as View).ClassId;
             BrataTec.Helpers.RoutineManager.Instance.Navigate(sender, new PictureViewerPage(userID));
 
             this.IsEnabled = true;
