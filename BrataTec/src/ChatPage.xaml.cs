@@ -14,7 +14,7 @@ namespace BrataTec
     {
         IFirebaseServices _firebaseService;
         Chat chat;
-        string url;
+        string userId;
 
         public ChatPage(Chat chat)
         {
@@ -59,7 +59,7 @@ namespace BrataTec
             ImageSource imageSource = ImageSource.FromUri(new Uri(user.getImageURL));
             userPhoto.Source = imageSource;
             // The user id, not the image URL, is what PictureViewerPage receives on tap.
-            url = user.getUserId;
+            userId = user.getUserId;
             ActivityLabel.Text = OnlineManager.Instance.GetUserOnlineString(authId);
             availabilityIcon.BackgroundColor = OnlineManager.Instance.GetUserOnlineColor(authId);
         }
@@ -67,7 +67,7 @@ namespace BrataTec
 
         void userPicture_Clicked(System.Object sender, System.EventArgs e)
         {
-            RoutineManager.Instance.Navigate(sender, new PictureViewerPage(url));
+            RoutineManager.Instance.Navigate(sender, new PictureViewerPage(userId));
         }
     }
 }
