@@ -19,9 +19,9 @@ namespace BrataTec.Cells
         {
             // ClassId is bound to GetUserRespondentId in the XAML; the cast holds because only the
             // CachedImage tap calls this handler.
-            string userImage = (sender as FFImageLoading.Forms.CachedImage).ClassId;
+            string userId = (sender as FFImageLoading.Forms.CachedImage).ClassId;
 
-            RoutineManager.Instance.Navigate(sender, new PictureViewerPage(userImage));
+            RoutineManager.Instance.Navigate(sender, new PictureViewerPage(userId));
         }
     }
 }
