@@ -26,12 +26,12 @@ namespace BrataTec.Views
             NotificationViewList.ItemsSource = notification;
 
             NotificationViewList.ItemTapped += delegate (object sender, ItemTappedEventArgs e) {
-                // The list is disabled and shows refreshing until line 67, so a second tap cannot
+                // The list is disabled and shows refreshing until the page is pushed, so a second tap cannot
                 // push another page while this one is still being handled.
                 NotificationViewList.IsEnabled = false;
                 NotificationViewList.BeginRefresh();
                 var selected = NotificationViewList.SelectedItem as BindNotificationObject;
-                // Only the in-memory copy changes here. It is stored at line 65, after the page
+                // Only the in-memory copy changes here. It is stored below, after the page
                 // push finishes.
                 selected.notification.wasSeen = "true";
                 Task.Run(async () => {                    
