@@ -18,7 +18,7 @@ namespace BrataTec
         /// </summary>
         private async void ChatterUp_Clicked(object sender, EventArgs e)
         {
-            ((VisualElement)(sender as AnimatedButton)).IsEnabled = false;
+            (sender as AnimatedButton).IsEnabled = false;
             await Task.Run(async () =>
             {
                 // Short pause before navigating, presumably so the button's animation can play
@@ -29,7 +29,7 @@ namespace BrataTec
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     await Navigation.PushAsync(new BoostYourProfilePage());
-                    ((VisualElement)(sender as AnimatedButton)).IsEnabled = true;
+                    (sender as AnimatedButton).IsEnabled = true;
                 });
             });
         }
@@ -40,7 +40,7 @@ namespace BrataTec
             // listed items.
             UserObject obj = (from user in listuserobj
                               where user.GetID == userID
-                              select user).First<UserObject>();
+                              select user).First();
             // A balance of at least 10000 gets the prompt.
             if (CurrentUser.User.GetCredits >= 10000)
             {
@@ -57,20 +57,19 @@ namespace BrataTec
                             {
                                 await Application.Current.MainPage.DisplayAlert("Sorry", "You need to have 10000 Credits", "OK");
                                 await Application.Current.MainPage.Navigation.PushAsync(new ShopPage("10.000", 10000));
-                                ((VisualElement)chatButton).IsEnabled = true;
+                                chatButton.IsEnabled = true;
                             }
                             else
                             {
                                 RoutineManager.Instance.BuyChat(userID);
-                                UserObject obj1 = obj;
-                                Models.Chat.StartMeChatWith(obj1, () =>
+                                Models.Chat.StartMeChatWith(obj, () =>
                                 {
-                                    ((VisualElement)chatButton).IsEnabled = true;
+                                    chatButton.IsEnabled = true;
                                 });
                             }
-                            ((VisualElement)chatButton).IsEnabled = true;
+                            chatButton.IsEnabled = true;
                         }
-                        ((VisualElement)chatButton).IsEnabled = true;
+                        chatButton.IsEnabled = true;
                     });
                 });
             }
@@ -78,7 +77,7 @@ namespace BrataTec
             {
                 await Task.Run(() => Device.BeginInvokeOnMainThread(() =>
                 {
-                    ((VisualElement)chatButton).IsEnabled = true;
+                    chatButton.IsEnabled = true;
                 }));
             }
         }
