@@ -128,8 +128,8 @@ namespace BrataTec
                 // the last auth id read, not the signed-in user.
                 userId = list[key].ToString();
                 UserObject userobj = UserObject.GetUserObjectByAuthId(userId);
-                int citeste = Convert.ToInt32(key);
-                listuser.Add(new ToptenObject(citeste, userobj));
+                int place = Convert.ToInt32(key);
+                listuser.Add(new ToptenObject(place, userobj));
                 listuserobj.Add(userobj);
                 if (list.Count == listuser.Count)
                 {
