@@ -93,14 +93,14 @@ namespace BrataTec
 		{
 			openfreechat();
 
-			BrataTec.Models.GiftObject loved = new BrataTec.Models.GiftObject();
-			loved.GiftFrom = CurrentUser.User.AuthID;
-			loved.GiftId = giftId;
-			loved.GiftTo = giftRecieverId;
+			BrataTec.Models.GiftObject gift = new BrataTec.Models.GiftObject();
+			gift.GiftFrom = CurrentUser.User.AuthID;
+			gift.GiftId = giftId;
+			gift.GiftTo = giftRecieverId;
 			long epoch = new DateTimeOffset(DateTime.UtcNow).ToUnixTimeSeconds();
-			loved.unixtime = epoch.ToString();
+			gift.unixtime = epoch.ToString();
 
-			_firebaseService.sentGifts(loved);
+			_firebaseService.sentGifts(gift);
 		}
 
 		public void setUserPurchase(string purchaseId)
