@@ -43,102 +43,102 @@ namespace BrataTec
             if (ApplicationName.Contains("SyraLix"))
             {
                 // -- ChampangeAndWine Pic --
-                ImageResourceExtension ervchampange = new ImageResourceExtension();
+                ImageResourceExtension champagneImage = new ImageResourceExtension();
                 // Only the twelve gift images are replaced for this variant; the credit-row
                 // presents and the special-offer button keep their BrataTec resources.
-                ervchampange.Source = "SyraLix.Images.Champagne.png";
-                champanges.Source = (ImageSource)ervchampange.ProvideValue(new ServiceProvider());
+                champagneImage.Source = "SyraLix.Images.Champagne.png";
+                champanges.Source = (ImageSource)champagneImage.ProvideValue(new ServiceProvider());
 
-                ImageResourceExtension ervwine = new ImageResourceExtension();
-                ervwine.Source = "SyraLix.Images.Wine.png";
-                wine.Source = (ImageSource)ervwine.ProvideValue(new ServiceProvider());
+                ImageResourceExtension wineImage = new ImageResourceExtension();
+                wineImage.Source = "SyraLix.Images.Wine.png";
+                wine.Source = (ImageSource)wineImage.ProvideValue(new ServiceProvider());
 
-                ImageResourceExtension ermarga = new ImageResourceExtension();
-                ermarga.Source = "SyraLix.Images.Margarita.png";
-                margarite.Source = (ImageSource)ermarga.ProvideValue(new ServiceProvider());
+                ImageResourceExtension margaritaImage = new ImageResourceExtension();
+                margaritaImage.Source = "SyraLix.Images.Margarita.png";
+                margarite.Source = (ImageSource)margaritaImage.ProvideValue(new ServiceProvider());
 
-                ImageResourceExtension ercoffe = new ImageResourceExtension();
-                ercoffe.Source = "SyraLix.Images.Cofee.png";
-                coffee.Source = (ImageSource)ercoffe.ProvideValue(new ServiceProvider());
+                ImageResourceExtension coffeeImage = new ImageResourceExtension();
+                coffeeImage.Source = "SyraLix.Images.Cofee.png";
+                coffee.Source = (ImageSource)coffeeImage.ProvideValue(new ServiceProvider());
 
                 // -- HeartAndKisses Pic --
-                ImageResourceExtension erheart = new ImageResourceExtension();
-                erheart.Source = "SyraLix.Images.Heart.png";
-                heart.Source = (ImageSource)erheart.ProvideValue(new ServiceProvider());
+                ImageResourceExtension heartImage = new ImageResourceExtension();
+                heartImage.Source = "SyraLix.Images.Heart.png";
+                heart.Source = (ImageSource)heartImage.ProvideValue(new ServiceProvider());
 
-                ImageResourceExtension erkisses = new ImageResourceExtension();
-                erkisses.Source = "SyraLix.Images.Kiss.png";
-                kiss.Source = (ImageSource)erkisses.ProvideValue(new ServiceProvider());
+                ImageResourceExtension kissImage = new ImageResourceExtension();
+                kissImage.Source = "SyraLix.Images.Kiss.png";
+                kiss.Source = (ImageSource)kissImage.ProvideValue(new ServiceProvider());
 
-                ImageResourceExtension errosea = new ImageResourceExtension();
-                errosea.Source = "SyraLix.Images.RoseFlower.png";
-                rose.Source = (ImageSource)errosea.ProvideValue(new ServiceProvider());
+                ImageResourceExtension roseImage = new ImageResourceExtension();
+                roseImage.Source = "SyraLix.Images.RoseFlower.png";
+                rose.Source = (ImageSource)roseImage.ProvideValue(new ServiceProvider());
 
-                ImageResourceExtension erchoco = new ImageResourceExtension();
-                erchoco.Source = "SyraLix.Images.Chocolate.png";
-                chocolate.Source = (ImageSource)erchoco.ProvideValue(new ServiceProvider());
+                ImageResourceExtension chocolateImage = new ImageResourceExtension();
+                chocolateImage.Source = "SyraLix.Images.Chocolate.png";
+                chocolate.Source = (ImageSource)chocolateImage.ProvideValue(new ServiceProvider());
 
                 // -- IconsCradit 3Squer --
-                ImageResourceExtension errin = new ImageResourceExtension();
-                errin.Source = "SyraLix.Images.Ring.png";
-                ring.Source = (ImageSource)errin.ProvideValue(new ServiceProvider());
+                ImageResourceExtension ringImage = new ImageResourceExtension();
+                ringImage.Source = "SyraLix.Images.Ring.png";
+                ring.Source = (ImageSource)ringImage.ProvideValue(new ServiceProvider());
 
-                ImageResourceExtension ercoro = new ImageResourceExtension();
-                ercoro.Source = "SyraLix.Images.Crown.png";
-                crown.Source = (ImageSource)ercoro.ProvideValue(new ServiceProvider());
+                ImageResourceExtension crownImage = new ImageResourceExtension();
+                crownImage.Source = "SyraLix.Images.Crown.png";
+                crown.Source = (ImageSource)crownImage.ProvideValue(new ServiceProvider());
 
-                ImageResourceExtension erjewe = new ImageResourceExtension();
-                erjewe.Source = "SyraLix.Images.Jewelry.png";
-                jewelry.Source = (ImageSource)erjewe.ProvideValue(new ServiceProvider());
+                ImageResourceExtension jewelryImage = new ImageResourceExtension();
+                jewelryImage.Source = "SyraLix.Images.Jewelry.png";
+                jewelry.Source = (ImageSource)jewelryImage.ProvideValue(new ServiceProvider());
             }
             else if (ApplicationName.Contains("bratatec"))
             {
                 // This branch reloads the same resource paths InitializeComponent already set, so
                 // it leaves every image as it was.
-                ImageResourceExtension erchamp = new ImageResourceExtension();
-                erchamp.Source = "BrataTec.Images.Champagne.png";
-                champanges.Source = (ImageSource)erchamp.ProvideValue(new ServiceProvider());
+                ImageResourceExtension champagneImage = new ImageResourceExtension();
+                champagneImage.Source = "BrataTec.Images.Champagne.png";
+                champanges.Source = (ImageSource)champagneImage.ProvideValue(new ServiceProvider());
 
-                ImageResourceExtension ervh = new ImageResourceExtension();
-                ervh.Source = "BrataTec.Images.Wine.png";
-                wine.Source = (ImageSource)ervh.ProvideValue(new ServiceProvider());
+                ImageResourceExtension wineImage = new ImageResourceExtension();
+                wineImage.Source = "BrataTec.Images.Wine.png";
+                wine.Source = (ImageSource)wineImage.ProvideValue(new ServiceProvider());
 
-                ImageResourceExtension ervsi = new ImageResourceExtension();
-                ervsi.Source = "BrataTec.Images.Margarita.png";
-                margarite.Source = (ImageSource)ervsi.ProvideValue(new ServiceProvider());
+                ImageResourceExtension margaritaImage = new ImageResourceExtension();
+                margaritaImage.Source = "BrataTec.Images.Margarita.png";
+                margarite.Source = (ImageSource)margaritaImage.ProvideValue(new ServiceProvider());
 
-                ImageResourceExtension ervfr = new ImageResourceExtension();
-                ervfr.Source = "BrataTec.Images.Cofee.png";
-                coffee.Source = (ImageSource)ervfr.ProvideValue(new ServiceProvider());
+                ImageResourceExtension coffeeImage = new ImageResourceExtension();
+                coffeeImage.Source = "BrataTec.Images.Cofee.png";
+                coffee.Source = (ImageSource)coffeeImage.ProvideValue(new ServiceProvider());
 
-                ImageResourceExtension ermra = new ImageResourceExtension();
-                ermra.Source = "BrataTec.Images.Heart.png";
-                heart.Source = (ImageSource)ermra.ProvideValue(new ServiceProvider());
+                ImageResourceExtension heartImage = new ImageResourceExtension();
+                heartImage.Source = "BrataTec.Images.Heart.png";
+                heart.Source = (ImageSource)heartImage.ProvideValue(new ServiceProvider());
 
-                ImageResourceExtension ervosea = new ImageResourceExtension();
-                ervosea.Source = "BrataTec.Images.Kiss.png";
-                kiss.Source = (ImageSource)ervosea.ProvideValue(new ServiceProvider());
+                ImageResourceExtension kissImage = new ImageResourceExtension();
+                kissImage.Source = "BrataTec.Images.Kiss.png";
+                kiss.Source = (ImageSource)kissImage.ProvideValue(new ServiceProvider());
 
-                ImageResourceExtension ervcent = new ImageResourceExtension();
-                ervcent.Source = "BrataTec.Images.RoseFlower.png";
-                rose.Source = (ImageSource)ervcent.ProvideValue(new ServiceProvider());
+                ImageResourceExtension roseImage = new ImageResourceExtension();
+                roseImage.Source = "BrataTec.Images.RoseFlower.png";
+                rose.Source = (ImageSource)roseImage.ProvideValue(new ServiceProvider());
 
-                ImageResourceExtension erchoco = new ImageResourceExtension();
-                erchoco.Source = "BrataTec.Images.Chocolate.png";
-                chocolate.Source = (ImageSource)erchoco.ProvideValue(new ServiceProvider());
+                ImageResourceExtension chocolateImage = new ImageResourceExtension();
+                chocolateImage.Source = "BrataTec.Images.Chocolate.png";
+                chocolate.Source = (ImageSource)chocolateImage.ProvideValue(new ServiceProvider());
 
                 // -- IconsCradit 3Squer --
-                ImageResourceExtension errin = new ImageResourceExtension();
-                errin.Source = "BrataTec.Images.Ring.png";
-                ring.Source = (ImageSource)errin.ProvideValue(new ServiceProvider());
+                ImageResourceExtension ringImage = new ImageResourceExtension();
+                ringImage.Source = "BrataTec.Images.Ring.png";
+                ring.Source = (ImageSource)ringImage.ProvideValue(new ServiceProvider());
 
-                ImageResourceExtension ercoro = new ImageResourceExtension();
-                ercoro.Source = "BrataTec.Images.Crown.png";
-                crown.Source = (ImageSource)ercoro.ProvideValue(new ServiceProvider());
+                ImageResourceExtension crownImage = new ImageResourceExtension();
+                crownImage.Source = "BrataTec.Images.Crown.png";
+                crown.Source = (ImageSource)crownImage.ProvideValue(new ServiceProvider());
 
-                ImageResourceExtension erjewe = new ImageResourceExtension();
-                erjewe.Source = "BrataTec.Images.Jewelry.png";
-                jewelry.Source = (ImageSource)erjewe.ProvideValue(new ServiceProvider());
+                ImageResourceExtension jewelryImage = new ImageResourceExtension();
+                jewelryImage.Source = "BrataTec.Images.Jewelry.png";
+                jewelry.Source = (ImageSource)jewelryImage.ProvideValue(new ServiceProvider());
             }
             
         }
