@@ -21,12 +21,12 @@ namespace BrataTec
         private AnimatedImage ring;
         private AnimatedImage crown;
         private AnimatedImage jewelry;
-        private Button pic10;
-        private Button pic50;
-        private Button pic100;
-        private Button pic300;
-        private Button pic700;
-        private Button pic1000;
+        private Button send10;
+        private Button send50;
+        private Button send100;
+        private Button send300;
+        private Button send700;
+        private Button send1000;
         private Button send3000;
         private Button send10000;
         private AnimatedButton specialoffer;
@@ -242,12 +242,12 @@ namespace BrataTec
                 HorizontalTextAlignment = TextAlignment.Center
             });
 
-            pic10 = AddCreditRow(giftsLayout, "BrataTec.Images.orangepresent.png", "10,000 CREDITS", "10.000", 21, Sends10_Clicked);
-            pic50 = AddCreditRow(giftsLayout, "BrataTec.Images.skybluepresent.png", "50,000 CREDITS", "50.000", 21, Send50_Clicked);
-            pic100 = AddCreditRow(giftsLayout, "BrataTec.Images.lightgreenpresent.png", "100,000 CREDITS", "100.000n", 20, Sends100_Clicked);
-            pic300 = AddCreditRow(giftsLayout, "BrataTec.Images.yellowpresent.png", "300,000 CREDITS", "300.000", 20, Send300_Clicked);
-            pic700 = AddCreditRow(giftsLayout, "BrataTec.Images.petrolpresent.png", "700,000 CREDITS", "700.000", 20, Send700_Clicked);
-            pic1000 = AddCreditRow(giftsLayout, "BrataTec.Images.perpulepresent.png", "1,000,000 CREDITS", "1.000.000", 20, Send1000_Clicked);
+            send10 = AddCreditRow(giftsLayout, "BrataTec.Images.orangepresent.png", "10,000 CREDITS", "10.000", 21, Sends10_Clicked);
+            send50 = AddCreditRow(giftsLayout, "BrataTec.Images.skybluepresent.png", "50,000 CREDITS", "50.000", 21, Send50_Clicked);
+            send100 = AddCreditRow(giftsLayout, "BrataTec.Images.lightgreenpresent.png", "100,000 CREDITS", "100.000n", 20, Sends100_Clicked);
+            send300 = AddCreditRow(giftsLayout, "BrataTec.Images.yellowpresent.png", "300,000 CREDITS", "300.000", 20, Send300_Clicked);
+            send700 = AddCreditRow(giftsLayout, "BrataTec.Images.petrolpresent.png", "700,000 CREDITS", "700.000", 20, Send700_Clicked);
+            send1000 = AddCreditRow(giftsLayout, "BrataTec.Images.perpulepresent.png", "1,000,000 CREDITS", "1.000.000", 20, Send1000_Clicked);
             send3000 = AddCreditRow(giftsLayout, "BrataTec.Images.greenpresent.png", "3,000,000 CREDITS", "3.000.000", 20, Send3000_Clicked);
             send10000 = AddCreditRow(giftsLayout, "BrataTec.Images.redpresent.png", "10,000,000 CREDITS", "10.000.000", 20, Send10000_Clicked);
 

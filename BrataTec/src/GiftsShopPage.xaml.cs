@@ -329,61 +329,61 @@ namespace BrataTec
 
 		void Sends10_Clicked(object sender, EventArgs e)
 		{
-			pic10.IsEnabled = false;
+			send10.IsEnabled = false;
 			Device.BeginInvokeOnMainThread(async () =>
 			{
 				await makeAPurchase("10.000", 10000);
-				pic10.IsEnabled = true;
+				send10.IsEnabled = true;
 			});
 		}
 
 		void Send50_Clicked(object sender, EventArgs e)
 		{
-			pic50.IsEnabled = false;
+			send50.IsEnabled = false;
 			Device.BeginInvokeOnMainThread(async () =>
 			{
 				await makeAPurchase("50.000", 50000);
-				pic50.IsEnabled = true;
+				send50.IsEnabled = true;
 			});
 		}
 
 		void Sends100_Clicked(object sender, EventArgs e)
 		{
-			pic100.IsEnabled = false;
+			send100.IsEnabled = false;
 			Device.BeginInvokeOnMainThread(async () =>
 			{
 				await makeAPurchase("100.000n", 100000);
-				pic100.IsEnabled = true;
+				send100.IsEnabled = true;
 			});
 		}
 
 		void Send300_Clicked(object sender, EventArgs e)
 		{
-			pic300.IsEnabled = false;
+			send300.IsEnabled = false;
 			Device.BeginInvokeOnMainThread(async () =>
 			{
 				await makeAPurchase("300.000", 300000);
-				pic300.IsEnabled = true;
+				send300.IsEnabled = true;
 			});
 		}
 
 		void Send700_Clicked(object sender, EventArgs e)
 		{
-			pic700.IsEnabled = false;
+			send700.IsEnabled = false;
 			Device.BeginInvokeOnMainThread(async () =>
 			{
 				await makeAPurchase("700.000", 700000);
-				pic700.IsEnabled = true;
+				send700.IsEnabled = true;
 			});
 		}
 
 		void Send1000_Clicked(object sender, EventArgs e)
 		{
-			pic1000.IsEnabled = false;
+			send1000.IsEnabled = false;
 			Device.BeginInvokeOnMainThread(async () =>
 			{
 				await makeAPurchase("1.000.000", 1000000);
-				pic1000.IsEnabled = true;
+				send1000.IsEnabled = true;
 			});
 		}
 
