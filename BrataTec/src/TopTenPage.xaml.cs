@@ -476,16 +476,16 @@ namespace BrataTec
             // shows and no tap reaches a slot past the list.
             CachedImage[] images =
                 {
-                     username,
-                     username2,
-                     username3,
-                     username4,
-                     username5,
-                     username6,
-                     username7,
-                     username8,
-                     username9,
-                     username10,
+                     userPicture,
+                     userPicture2,
+                     userPicture3,
+                     userPicture4,
+                     userPicture5,
+                     userPicture6,
+                     userPicture7,
+                     userPicture8,
+                     userPicture9,
+                     userPicture10,
                 };
 
             Label[] nameLabels =

@@ -148,8 +148,8 @@ namespace BrataTec.Tests
             phone.PutServerData("TopTen/M", new Newtonsoft.Json.Linq.JObject { ["1"] = phone.UserId("bob@example.com") });
             phone.PutServerData("TopTen/F", new Newtonsoft.Json.Linq.JObject { ["1"] = phone.UserId("ana@example.com") });
 
-            var steps = phone.Steps(Users.ToTopTen, "waitfor Bob", "tap username", "tap reportbutton", "tap Submit",
-                "type reportDescription Not a real photo", "tap Submit", "back", "tap Female", "waitfor animationImage1", "tap username");
+            var steps = phone.Steps(Users.ToTopTen, "waitfor Bob", "tap userPicture", "tap reportbutton", "tap Submit",
+                "type reportDescription Not a real photo", "tap Submit", "back", "tap Female", "waitfor animationImage1", "tap userPicture");
 
             Assert.Contains("myImage: " + (string)phone.Profile("bob@example.com")["ImageURL"] + "\n  reportbutton:", steps[7]);
             Assert.StartsWith("ALERT : You have to enter the discription [OK]\n", steps[9]);
