@@ -453,9 +453,9 @@ namespace BrataTec
 
         private void addDebugInfoInLabel(Label abel, string authId)
         {
-            _firebaseService.readAnySingleProperty("/metatop10/" + mode + "/" + authId, delegate (string val)
+            _firebaseService.readAnySingleProperty("/metatop10/" + mode + "/" + authId, delegate (string value)
             {
-                abel.Text = val + "-" + abel.Text;
+                abel.Text = value + "-" + abel.Text;
             });
         }
 
