@@ -56,7 +56,7 @@ namespace BrataTec.Tests
                 "tap chatIconButton", "waitfor PAGE ChatPage", "type chatTextInput Hello", "tap chatInput",
                 "back", "waitfor PAGE VotingPage", "tap chatIconButton", "waitfor PAGE ChatPage"
             }).Concat(ToProfile).Concat(Phone.LogOut).Concat(Phone.SignIn("ana@example.com")).Concat(new[] { "waitfor PAGE ProfilePage" })
-                .Concat(GiftTests.Voting("Bob")).Concat(new[] { "screen", "tap topten", "waitfor PAGE AllChatsPage", "tap Bob", "waitfor Hello", "back" }));
+                .Concat(GiftTests.Voting("Bob")).Concat(new[] { "screen", "tap allChatsButton", "waitfor PAGE AllChatsPage", "tap Bob", "waitfor Hello", "back" }));
             var chats = (JObject)phone.Database("Chats/" + bob);
             var id = chats.Properties().Single().Name;
             var seen = (string)phone.Database($"Chats/{ana}/{id}/seenStatus");
@@ -65,7 +65,7 @@ namespace BrataTec.Tests
             {
                 "tap chatIconButton", "waitfor PAGE ChatPage", "type chatTextInput Hi Bob", "tap chatInput", "wait 1"
             }).Concat(ToProfile).Concat(Phone.LogOut).Concat(Phone.SignIn("bob@example.com")).Concat(new[] { "waitfor PAGE ProfilePage" })
-                .Concat(GiftTests.Voting("Ana")).Concat(new[] { "screen", "tap topten", "waitfor PAGE AllChatsPage", "tap Ana", "waitfor Hi Bob" }));
+                .Concat(GiftTests.Voting("Ana")).Concat(new[] { "screen", "tap allChatsButton", "waitfor PAGE AllChatsPage", "tap Ana", "waitfor Hi Bob" }));
 
             // Bought once, for 10,000 credits, with the BoughtChat vote both ways; reopened without asking.
             Assert.Equal(1, bought.Split("Open the chat with this person").Length - 1);

@@ -49,7 +49,7 @@ namespace BrataTec.Tests
             phone.HasPicture();
             var screen = phone.Run(Phone.SignUp("Bob", "bob@example.com", false).Concat(Phone.AddPhoto).Concat(new[]
             {
-                "tap mygifts", "waitfor Nobody", "back", "tap voting", "tap Face", "waitfor PAGE VotingPage", "tap face", "waitfor PAGE TopTenPage",
+                "tap mygifts", "waitfor Nobody", "back", "tap voting", "tap Face", "waitfor PAGE VotingPage", "tap topTenButton", "waitfor PAGE TopTenPage",
                 "tap boostButton", "waitfor PAGE BoostYourProfilePage", "tap €3.99", "tap €7.99", "tap €14.99", "tap BrataTec.Images.showingsbanner.png"
             }));
 

@@ -78,9 +78,9 @@ namespace BrataTec.Tests
             phone.PutServerData("Users/" + phone.UserId("bob@example.com") + "/LastOnline", (now - 30).ToString());
             phone.PutServerData("Users/" + phone.UserId("cid@example.com") + "/LastOnline", (now - 180).ToString());
 
-            var steps = phone.Steps(ToVoting, "tap notifications", "waitfor Nothing to show yet", "back", "tap face", "waitfor Cid",
+            var steps = phone.Steps(ToVoting, "tap notifications", "waitfor Nothing to show yet", "back", "tap topTenButton", "waitfor Cid",
                 "tap chatButton1", "tap chatButton1", "waitfor PAGE ChatPage", "back", "tap chatButton2", "tap chatButton2", "waitfor PAGE ChatPage",
-                "back", "back", "tap topten", "waitfor Offline");
+                "back", "back", "tap allChatsButton", "waitfor Offline");
 
             Assert.Contains("informationLabel: Nothing to show yet", steps[6]);
             Assert.Matches(@"- [^\n]*\| Bob \| Online\n", steps[20]);

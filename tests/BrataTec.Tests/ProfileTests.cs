@@ -77,7 +77,7 @@ namespace BrataTec.Tests
         }
 
         /// <summary>From ProfilePage to the voting page, then its top-ten button.</summary>
-        public static readonly string[] ToTopTen = { "waitfor PAGE ProfilePage", "tap voting", "tap Start Voting!", "waitfor PAGE VotingPage", "tap face" };
+        public static readonly string[] ToTopTen = { "waitfor PAGE ProfilePage", "tap voting", "tap Start Voting!", "waitfor PAGE VotingPage", "tap topTenButton" };
     }
 
     public class ProfileTests

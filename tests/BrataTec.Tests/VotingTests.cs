@@ -66,7 +66,7 @@ namespace BrataTec.Tests
             var phone = Voters.Copy();
             var screen = phone.Run("waitfor Create New Account", "tap Play as a guest", "wait 1.5",
                 "answer no", "tap goodButton", "answer no", "tap chatIconButton", "answer no", "tap giftIconButton",
-                "answer no", "tap topten", "answer no", "tap notifications", "answer no", "tap more",
+                "answer no", "tap allChatsButton", "answer no", "tap notifications", "answer no", "tap more",
                 "answer no", "swipe userImage right", "wait 1.5", "swipe userImage left", "wait 1.5", "screen");
 
             Assert.Equal(7, Regex.Matches(screen, "ALERT Sign in: Sign in or create an account to vote, chat and send gifts").Count);
