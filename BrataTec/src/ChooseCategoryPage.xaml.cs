@@ -44,7 +44,7 @@ namespace BrataTec
 		/// <summary>
 		/// Handles the Start Voting frame.
 		/// </summary>
-		void Tap_Cancel(object sender, EventArgs e)
+		void Tap_StartVoting(object sender, EventArgs e)
 		{
 			(sender as Frame).IsEnabled = false;
 			Task.Run(async () =>
