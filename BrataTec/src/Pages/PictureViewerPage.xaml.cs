@@ -44,14 +44,14 @@ namespace BrataTec.Pages
                 DisplayAlert("", "You have to enter the discription", "OK");
                 return;
             }
-            ReportsObject obj = new ReportsObject();
-            obj.why = reportDescription.Text;
-            obj.reporterId = CurrentUser.User.AuthID;
-            obj.reportedId = userId;
+            ReportsObject reportObject = new ReportsObject();
+            reportObject.why = reportDescription.Text;
+            reportObject.reporterId = CurrentUser.User.AuthID;
+            reportObject.reportedId = userId;
             // The report time is stored as Unix seconds in UTC, written as a string.
-            long i = new DateTimeOffset(DateTime.UtcNow).ToUnixTimeSeconds();
-            obj.when = i.ToString();
-            _firebaseService.reportedUser(obj);
+            long currentDate = new DateTimeOffset(DateTime.UtcNow).ToUnixTimeSeconds();
+            reportObject.when = currentDate.ToString();
+            _firebaseService.reportedUser(reportObject);
             popupReportView.IsVisible = false;
             reportDescription.Text = "";
             DisplayAlert("Success", "Your report successfully submited", "OK");
