@@ -113,7 +113,7 @@ namespace BrataTec
         // Users can report another user
         string reportedUser(ReportsObject report);
         // A point for the member in that gender's top ten, kept under metatop10/<mode>/<userId>
-        Task ignorePoint(string userId, string mode);
+        Task sendPoint(string userId, string mode);
         // The animation played on a tapped button of the top ten
         Helpers.ChatsAnimations GetChatsAnimations();
     }

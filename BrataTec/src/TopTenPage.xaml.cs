@@ -159,13 +159,13 @@ namespace BrataTec
             {
                 // The current gender mode goes with the point. A mode switch during the await
                 // changes the value this reads.
-                await _firebaseService.ignorePoint(userID, this.mode);
+                await _firebaseService.sendPoint(userID, this.mode);
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     // The animation is queued back on the main thread because it touches the
                     // tapped view.
-                    _firebaseService.GetChatsAnimations().PutPayload(sender as View);
+                    _firebaseService.GetChatsAnimations().Animate(sender as View);
                 });
             });
         }
@@ -181,12 +181,12 @@ namespace BrataTec
 
             Task.Run(async () =>
             {
-                await _firebaseService.ignorePoint(userID, mode);
+                await _firebaseService.sendPoint(userID, mode);
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
 
-                    _firebaseService.GetChatsAnimations().PutPayload(sender as View);
+                    _firebaseService.GetChatsAnimations().Animate(sender as View);
                 });
             });
         }
@@ -198,11 +198,11 @@ namespace BrataTec
 
             Task.Run(async () =>
             {
-                await _firebaseService.ignorePoint(userID, mode);
+                await _firebaseService.sendPoint(userID, mode);
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    _firebaseService.GetChatsAnimations().PutPayload(sender as View);
+                    _firebaseService.GetChatsAnimations().Animate(sender as View);
                 });
             });
         }
@@ -214,11 +214,11 @@ namespace BrataTec
 
             Task.Run(async () =>
             {
-                await _firebaseService.ignorePoint(userID, mode);
+                await _firebaseService.sendPoint(userID, mode);
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    _firebaseService.GetChatsAnimations().PutPayload(sender as View);
+                    _firebaseService.GetChatsAnimations().Animate(sender as View);
                 });
             });
         }
@@ -230,11 +230,11 @@ namespace BrataTec
 
             Task.Run(async () =>
             {
-                await _firebaseService.ignorePoint(userID, mode);
+                await _firebaseService.sendPoint(userID, mode);
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    _firebaseService.GetChatsAnimations().PutPayload(sender as View);
+                    _firebaseService.GetChatsAnimations().Animate(sender as View);
                 });
             });
         }
@@ -246,11 +246,11 @@ namespace BrataTec
 
             Task.Run(async () =>
             {
-                await _firebaseService.ignorePoint(userID, mode);
+                await _firebaseService.sendPoint(userID, mode);
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    _firebaseService.GetChatsAnimations().PutPayload(sender as View);
+                    _firebaseService.GetChatsAnimations().Animate(sender as View);
                 });
             });
         }
@@ -262,11 +262,11 @@ namespace BrataTec
 
             Task.Run(async () =>
             {
-                await _firebaseService.ignorePoint(userID, mode);
+                await _firebaseService.sendPoint(userID, mode);
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    _firebaseService.GetChatsAnimations().PutPayload(sender as View);
+                    _firebaseService.GetChatsAnimations().Animate(sender as View);
                 });
             });
         }
@@ -278,11 +278,11 @@ namespace BrataTec
 
             Task.Run(async () =>
             {
-                await _firebaseService.ignorePoint(userID, mode);
+                await _firebaseService.sendPoint(userID, mode);
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    _firebaseService.GetChatsAnimations().PutPayload(sender as View);
+                    _firebaseService.GetChatsAnimations().Animate(sender as View);
                 });
             });
         }
@@ -294,11 +294,11 @@ namespace BrataTec
 
             Task.Run(async () =>
             {
-                await _firebaseService.ignorePoint(userID, mode);
+                await _firebaseService.sendPoint(userID, mode);
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    _firebaseService.GetChatsAnimations().PutPayload(sender as View);
+                    _firebaseService.GetChatsAnimations().Animate(sender as View);
                 });
             });
         }
@@ -310,11 +310,11 @@ namespace BrataTec
 
             Task.Run(async () =>
             {
-                await _firebaseService.ignorePoint(userID, mode);
+                await _firebaseService.sendPoint(userID, mode);
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    _firebaseService.GetChatsAnimations().PutPayload(sender as View);
+                    _firebaseService.GetChatsAnimations().Animate(sender as View);
                 });
             });
         }

@@ -984,7 +984,7 @@ namespace BrataTec.Droid
             databaseRef.RemoveValueAsync();
         }
 
-        public System.Threading.Tasks.Task ignorePoint(string userId, string mode)
+        public System.Threading.Tasks.Task sendPoint(string userId, string mode)
         {
             var done = new TaskCompletionSource<bool>();
             DatabaseReference pointRef = FirebaseDatabase.GetInstance(Constant.FirebaseURL)
