@@ -451,11 +451,11 @@ namespace BrataTec
             };
         }
 
-        private void addDebugInfoInLabel(Label abel, string authId)
+        private void addDebugInfoInLabel(Label label, string authId)
         {
             _firebaseService.readAnySingleProperty("/metatop10/" + mode + "/" + authId, delegate (string value)
             {
-                abel.Text = value + "-" + abel.Text;
+                label.Text = value + "-" + label.Text;
             });
         }
 
